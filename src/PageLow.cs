@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using My.Type;
 
 /// <summary>
 /// Practice screen shared by three drills chosen by m_strName: "Low" (home row), "Low2" (words) and

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using My.Type;
 
 /// <summary>
 /// Timed drill screen. "Middle" uses the word engine, and any other name uses the romaji engine,

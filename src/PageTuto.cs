@@ -177,12 +177,12 @@ public class PageTuto : PageAbstract
 			y = 100;
 
 			// 設定
-			type = m_Touch.GetTypeHome();
-			type.m_Image[0] = m_Home;
-			type.SetEffect(m_EffectObject);
+			bs = m_Touch.GetTypeHome();
+			bs.m_Image[0] = m_Home;
+			bs.SetEffect(m_EffectObject);
 
 			// ホーム
-			TypeHome s = (TypeHome)type;
+			TypeHome s = (TypeHome)bs;
 			s.Normal = true;
 			m_Touch.CreateAlpha(m_nToggle);
 		}
@@ -194,10 +194,10 @@ public class PageTuto : PageAbstract
 			y = 110;
 
 			// 設定
-			type = m_Touch.GetTypeWord2();
+			bs = m_Touch.GetTypeWord2();
 
 			// ワード２
-			TypeWord2 s = (TypeWord2)type;
+			TypeWord2 s = (TypeWord2)bs;
 			s.Normal = true;
 			s.SetInput(m_Input,m_Bar,null);
 			s.SetTranslate(false);
@@ -214,7 +214,7 @@ public class PageTuto : PageAbstract
 			s.ResetWeak(string.Empty);
 
 			// エフェクト
-			type.SetEffect(m_EffectObject2);
+			bs.SetEffect(m_EffectObject2);
 
 			m_rtBar = m_Bar[0].GetComponent<RectTransform>();
 
@@ -237,16 +237,16 @@ public class PageTuto : PageAbstract
 		}
 
 		// ページ
-		type.SetPage(this);
-		type.SetKeyboard(m_Keyboard);
+		bs.SetPage(this);
+		bs.SetKeyboard(m_Keyboard);
 
 		// 状態
 		m_nState = TYPE;
 
 		// タイピングを開始する
-		type.SetDelayFocus(0);
+		bs.SetDelayFocus(0);
 		// Page, keyboard and state must be set before Reset starts the drill.
-		type.Reset(finger_table[m_nType]);
+		bs.Reset(finger_table[m_nType]);
 		// RefreshToggle uses m_rtBar, which is assigned only in the word branch, so it is called
 		// only for word drills.
 		if (m_nType == 1 || m_nType >= 3)
@@ -301,7 +301,7 @@ public class PageTuto : PageAbstract
 		// 実行
 		if (m_nState == TYPE)
 		{
-			bool bMode = type.Update();
+			bool bMode = bs.Update();
 			// A false result from the drill means it has finished.
 			if (!bMode)
 			{
@@ -398,16 +398,16 @@ public class PageTuto : PageAbstract
 		TypeWord2 type3 = m_Touch.GetTypeWord2();
 
 		// 鍵盤
-		if (type == type2)
+		if (bs == type2)
 		{
 			// For the home drill the toggle selects the keyboard passed to CreateAlpha. For the
 			// word drill, 0 is text mode and 1 is picture mode with a larger bar font.
 			m_Touch.CreateAlpha(m_nToggle);
-			type.Refresh();
+			bs.Refresh();
 		}
 
 		// フレーム
-		if (type == type3)
+		if (bs == type3)
 		{
 			// 通常
 			if (m_nToggle == 0)

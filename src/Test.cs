@@ -204,7 +204,7 @@ public class TypeWord : My.Type
 //.................................................
 	public override void Refresh()
 	{
-		if ( m_Mode == MODE.MODE0 ) {
+		if ( m_Mode == MODE.MODE1 ) {
 			m_Text.text = m_strText;
 		}
 		if ( m_Mode == MODE.MODE2 ) {
@@ -558,7 +558,7 @@ public class TypeWord : My.Type
 	{
 		//---------------------------------
 		// モード０
-		if ( m_Mode == MODE.MODE0 ) {
+		if ( m_Mode == MODE.MODE1 ) {
 			// 今回のラインを赤くする
 			int now = m_nNow / 20;
 

@@ -230,6 +230,7 @@ public class TypeRome2 : My.Type {
         tt.SetRomeID(m_nRomeID);
         tt.SetRome(m_strRome);
         tt.SetKana(m_strKana);
+        tt.SetRomeMode(m_bRomeMode);
         tt.Normal = false;
         for(int i = 0; i < m_nRunNum; ++i) {
             tt.InitString(m_strRunRome[i]);

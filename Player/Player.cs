@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Diagnostics;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Does the Unity player's part on the engine stand-in: boots scene "Start", feeds one input line at a time
+/// as frames of simulated time and returns the screen as text.
+/// </summary>
+public class Player
+{
+	public const float STEP = 0.1f;		// seconds per frame, per key press
+	const float SETTLE = 1f, CAP = 60f;
+
+	static readonly string[] SPECIAL = { "Enter:Return:\n", "Esc:Escape", "BS:Backspace:\b", "Tab:Tab", "Up:UpArrow",
+		"Down:DownArrow", "PgUp:PageUp", "PgDn:PageDown", "F11:F11", "Shift+Enter:LeftShift,Return:\n", "Shift+0:LeftShift,Alpha0" };
+	static readonly string PUNCT = " Space!Exclaim\"DoubleQuote#Hash$Dollar%Percent&Ampersand'Quote(LeftParen)RightParen*Asterisk"
+		+ "+Plus,Comma-Minus.Period/Slash:Colon;Semicolon<Less=Equals>Greater?Question@At[LeftBracket\\Backslash]RightBracket"
+		+ "^Caret_Underscore`BackQuote";
+
+	const string GLYPHS = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789!-+%=()<>,.?[]@";
+
+	int m_nSound, m_nUrl, m_nEvent;
+
+	public Player()
+	{
+		Engine.Reset();
+		foreach( MethodInfo m in typeof(PageAbstract).Assembly.GetTypes().SelectMany( t => t.GetMethods( BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic ) ) )
+		{
+			if( m.IsDefined( typeof(RuntimeInitializeOnLoadMethodAttribute), false ) ) m.Invoke( null, null );
+		}
+		Engine.SceneTable = Scenes.Build;
+		m_nSound = SoundPlayer.Record.Count;
+		SceneManager.LoadSceneAsync( "Start", LoadSceneMode.Additive );
+		Settle( 0 );
+	}
+
+	public static Touch Touch { get { GameObject obj = GameObject.Find( "Touch" ); return obj == null ? null : obj.GetComponent<Touch>(); } }
+
+	public static PageAbstract Front { get { Touch touch = Touch; return touch == null || touch.GetPageNum() == 0 ? null : touch.GetPage( touch.GetPageNum() - 1 ); } }
+
+	/// <summary>Feeds one input line (keys, {special}, {wait N}, !Method args, !toggle NAME) and returns the screen.</summary>
+	public string Send( string line )
+	{
+		float waited = 0;
+		if( line.StartsWith( "!" ) )
+		{
+			Call( line.Substring( 1 ).Split( ' ', StringSplitOptions.RemoveEmptyEntries ) );
+		}
+		else
+		{
+			for( int i = 0; i < line.Length; i++ )
+			{
+				int end = line[i] == '{' ? line.IndexOf( '}', i ) : -1;
+				if( end < 0 )
+				{
+					Key( line[i] );
+					continue;
+				}
+				string name = line.Substring( i + 1, end - i - 1 );
+				i = end;
+				if( name.StartsWith( "wait " ) )
+				{
+					float sec = float.Parse( name.Substring( 5 ), CultureInfo.InvariantCulture );
+					for( float t = 0; t < sec; t += STEP ) Engine.Frame( STEP );
+					waited = sec;
+				}
+				else if( name == "RightClick" )
+				{
+					Engine.Frame( STEP, "", 1 );
+				}
+				else
+				{
+					string[] s = SPECIAL.First( x => x.Split( ':' )[0] == name ).Split( ':' );
+					Engine.Frame( STEP, s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Code ).ToArray() );
+				}
+			}
+		}
+		Settle( waited );
+		return Screen();
+	}
+
+	void Key( char c )
+	{
+		List<KeyCode> keys = new List<KeyCode>();
+		if( char.IsUpper( c ) ) keys.Add( KeyCode.LeftShift );
+		int p = PUNCT.IndexOf( c );
+		string name = c < 128 && char.IsLetter( c ) ? char.ToUpper( c ).ToString() : char.IsDigit( c ) && c < 128 ? "Alpha" + c : null;
+		if( name == null && p >= 0 ) name = new string( PUNCT.Substring( p + 1 ).TakeWhile( char.IsLetter ).ToArray() );
+		KeyCode code;
+		if( name != null && Enum.TryParse( name, out code ) ) keys.Add( code );
+		Engine.Frame( STEP, c.ToString(), -1, keys.ToArray() );
+	}
+
+	static KeyCode Code( string name )
+	{
+		return (KeyCode)Enum.Parse( typeof(KeyCode), name );
+	}
+
+	// Frames of STEP until nothing is pending, the loading screen is gone, the front page is still and SETTLE has
+	// passed; while a load or a web request is pending, time stands still (the wait is real, so runs are repeatable).
+	void Settle( float waited )
+	{
+		Stopwatch real = Stopwatch.StartNew();
+		for( float t = waited; t < CAP && real.Elapsed.TotalSeconds < CAP; )
+		{
+			PageAbstract front = Front;
+			bool busy = Engine.Busy;
+			if( !busy && t >= SETTLE && front != null && !front.Transition && !Engine.RootObjects.Any( o => o.GetComponents<ReadyTouch>().Length > 0 ) ) break;
+			Engine.Frame( busy ? 0 : STEP );
+			if( busy ) Thread.Sleep( 1 );
+			else t += STEP;
+		}
+	}
+
+	// "!Method args" on the front page, or "!toggle NAME" flipping one of its toggles.
+	void Call( string[] words )
+	{
+		PageAbstract page = Front;
+		if( words[0] == "toggle" )
+		{
+			Toggle toggle = (Toggle)Find( page, words[1], typeof(Toggle) );
+			toggle.isOn = !toggle.isOn;
+			return;
+		}
+		if( words[0] == "click" )
+		{
+			Click( ((Component)Find( page, words[1], typeof(Transform) )).gameObject );
+			return;
+		}
+		foreach( MethodInfo m in page.GetType().GetMethods().Where( x => x.Name == words[0] && x.GetParameters().Length == words.Length - 1 ) )
+		{
+			ParameterInfo[] pars = m.GetParameters();
+			object[] args = new object[pars.Length];
+			bool ok = true;
+			for( int i = 0; i < pars.Length && ok; i++ )
+			{
+				args[i] = Arg( page, pars[i].ParameterType, words[i + 1] );
+				ok = args[i] != null;
+			}
+			if( ok )
+			{
+				m.Invoke( page, args );
+				return;
+			}
+		}
+		throw new ArgumentException( "no method " + string.Join( " ", words ) + " on " + page.m_strName );
+	}
+
+	// A left click on the object: its button, toggle, input field (focus) or event trigger.
+	static void Click( GameObject obj )
+	{
+		foreach( Component c in obj.GetComponents<Component>() )
+		{
+			if( c is Button ) ((Button)c).onClick.Invoke();
+			else if( c is Toggle ) ((Toggle)c).isOn = !((Toggle)c).isOn;
+			else if( c is InputField ) ((InputField)c).Select();
+			else if( c is EventTrigger ) ((EventTrigger)c).OnPointerClick( new PointerEventData( EventSystem.current ) { pointerPress = obj } );
+		}
+	}
+
+	static object Arg( PageAbstract page, Type type, string word )
+	{
+		int n;
+		bool b;
+		if( type == typeof(string) ) return word;
+		if( type == typeof(int) ) return int.TryParse( word, out n ) ? (object)n : null;
+		if( type == typeof(bool) ) return bool.TryParse( word, out b ) ? (object)b : null;
+		if( type == typeof(float) ) return float.Parse( word, CultureInfo.InvariantCulture );
+		if( typeof(BaseEventData).IsAssignableFrom( type ) )
+		{
+			Component c = (Component)Find( page, word, typeof(Transform) );
+			return c == null ? null : new PointerEventData( EventSystem.current ) { pointerPress = c.gameObject };
+		}
+		return null;
+	}
+
+	// A field of the page ("m_Sound[1]", "m_Check") or the first object whose path or name is NAME ("NAME#k": the k-th).
+	static object Find( PageAbstract page, string name, Type type )
+	{
+		string[] part = name.Split( '[', ']' );
+		FieldInfo f = page.GetType().GetField( part[0] );
+		if( f != null )
+		{
+			object v = f.GetValue( page );
+			if( v is Array ) v = ((Array)v).GetValue( int.Parse( part[1] ) );
+			return type == typeof(Transform) ? ((v as GameObject) != null ? (object)((GameObject)v).transform : v) : v;
+		}
+		string[] hash = name.Split( '#' );
+		int k = hash.Length > 1 ? int.Parse( hash[1] ) : 0;
+		return page.GetComponentsInChildren( type, true ).Where( c => Path( page.transform, ((Component)c).transform ).EndsWith( hash[0] ) ).ElementAtOrDefault( k );
+	}
+
+	static string Path( Transform root, Transform t )
+	{
+		string s = t.name;
+		for( t = t.parent; t != null && t != root; t = t.parent ) s = t.name + "/" + s;
+		return s;
+	}
+
+	/// <summary>The page stack, the texts of the front page, an open notice and the narration, and what was heard or sent since the last print.</summary>
+	public string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		Touch touch = Touch;
+		List<string> pages = new List<string>();
+		for( int i = 0; touch != null && i < touch.GetPageNum(); i++ ) pages.Add( touch.GetPage( i ).m_strName );
+		sb.Append( "== " ).Append( string.Join( " > ", pages ) ).Append( '\n' );
+		Texts( sb, Front == null ? null : Front.gameObject, "" );
+		foreach( GameObject root in Engine.RootObjects.ToList() )
+		{
+			foreach( Notice notice in root.GetComponentsInChildren<Notice>( false ) ) Texts( sb, notice.gameObject, "notice " );
+		}
+		Texts( sb, GameObject.Find( "JOKER" ), "JOKER " );
+		m_nSound = Since( sb, "sound", SoundPlayer.Record, m_nSound );
+		m_nUrl = Since( sb, "url", Application.OpenedURLs, m_nUrl );
+		m_nEvent = Since( sb, "analytics", UnityEngine.Analytics.Analytics.Events, m_nEvent );
+		return sb.ToString();
+	}
+
+	static void Texts( StringBuilder sb, GameObject obj, string head )
+	{
+		if( obj == null || !obj.activeInHierarchy ) return;
+		foreach( Graphic g in obj.GetComponentsInChildren<Graphic>( false ) )
+		{
+			string s = g is Text ? ((Text)g).text.Replace( "\n", "\\n" ) : Glyph( g as Image );
+			if( g.enabled && !string.IsNullOrEmpty( s ) && !InKeyboard( g.transform ) )
+			{
+				sb.Append( head ).Append( Path( obj.transform, g.transform ) ).Append( ": " ).Append( s ).Append( '\n' );
+			}
+		}
+	}
+
+	// An image showing a letter of the typing engines' glyph set ("Alpha/<style>/<n>") prints as "[letter]".
+	static string Glyph( Image image )
+	{
+		string[] s = image == null || image.sprite == null ? new string[0] : image.sprite.name.Split( '/' );
+		return s.Length == 3 && s[0] == "Alpha" ? "[" + GLYPHS[int.Parse( s[2] )] + "]" : null;
+	}
+
+	// The on-screen keyboard's key labels are left out of the print.
+	static bool InKeyboard( Transform t )
+	{
+		for( ; t != null; t = t.parent )
+		{
+			if( t.gameObject.GetComponents<Keyboard>().Length > 0 ) return true;
+		}
+		return false;
+	}
+
+	static int Since( StringBuilder sb, string head, List<string> list, int from )
+	{
+		if( list.Count > from ) sb.Append( head ).Append( ": " ).Append( string.Join( " ", list.Skip( from ) ) ).Append( '\n' );
+		return list.Count;
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+/// <summary>Reads input lines from standard input and writes the screen after each one.</summary>
+public static class Program
+{
+	public static void Main()
+	{
+		Player player = new Player();
+		Console.Write( player.Screen() );
+		string line;
+		while( (line = Console.ReadLine()) != null )
+		{
+			Console.Write( "> " + line + "\n" + player.Send( line ) );
+		}
+	}
+}

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The scene table: what each scene file would hold that the code cannot run without. Every other
+/// serialized reference is left null for the engine stand-in to fill.
+/// </summary>
+public static class Scenes
+{
+	static readonly Dictionary<string, Action<string>> TABLE = new Dictionary<string, Action<string>>
+	{
+		{ "Start", s => new GameObject( "Loading" ).AddComponent<ReadyTouch>() },
+		{ "Touch", s => MakeTouch() },
+		{ "First", s => Sound( Page<PageFirst>( s, "", "", "", 0 ) ) },
+		{ "First2", s => { PageFirst p = Sound( Page<PageFirst>( s, "", "", "", 0 ) ); Toggles( p, "m_Toggle", "g10", p.OnToggleChanged ); } },
+		{ "First3", s => Sound( Page<PageFirst>( s, "", "", "", 0 ) ) },
+		{ "Course", s => Course( s, "Lesson,Lesson,Lesson", "F,J,K" ) },
+		{ "Course2", s => Course( s, "Speed,Rank", "F,R" ) },
+		{ "Lesson", s => { PageLesson p = Page<PageLesson>( s, "", "R" ); Toggles( p, "m_Simple", "1", n => p.OnSimpleClearChanged() ); } },
+		{ "Topic", s => Page<PageTopic>( s, "", "Return" ).m_Check = new Image[2] },
+		{ "Low", s => Low( s ) },
+		{ "Low2", s => Low( s ) },
+		{ "Low3", s => Low( s ) },
+		{ "Middle", s => Keyboard( Page<PageMiddle>( s, "", "", "Escape", 1, true ) ) },
+		{ "Middle2", s => Keyboard( Page<PageMiddle>( s, "", "", "Escape", 1, true ) ) },
+		{ "Topic2", s => Topic2( s, 5 ) },
+		{ "Topic3", s => Topic2( s, 6 ) },
+		{ "Topic4", s => Page<PageTopic3>( s, "", "Return", "Escape", 2, true ).m_Image = new Image[1] },
+		{ "HighMenu", s => { PageHighMenu p = Page<PageHighMenu>( s, "", "1,2,3,4,5,6" ); Toggles( p, "m_Tab", "g100000", p.OnTabChanged ); } },
+		{ "High", s => High( Page<PageHigh>( s, "", "", "Escape", 1, true ) ) },
+		{ "High2", s => High( Page<PageHigh>( s, "", "", "Escape", 1, true ) ) },
+		{ "Speed", s => Keyboard( Page<PageSpeed>( s, "", "", "Escape", 1, true ) ) },
+		{ "Speed2", s => Keyboard( Page<PageSpeed2>( s, "", "", "Escape", 1, true ) ) },
+		{ "Speed3", s => { PageSpeed3 p = Page<PageSpeed3>( s, "", "", "Escape", 1, true ); p.m_Input = Lists( 5, 4 ); p.m_Bar = Lists( 5, 4 ); } },
+		{ "Rank", s => Page<PageRank>( s, "Regist", "Return" ) },
+		{ "Regist", s => { PageRegist p = Page<PageRegist>( s, "", "Return" ); p.m_InputName = Field( p, "m_InputName", 0 ); Field( p, "Comment", 1 ); } },
+		{ "Regist2", s => Page<PageRegist2>( s ) },
+		{ "Tuto", s => Tuto( s ) },
+		{ "Achieve", s => Page<PageAchieve>( s ) },
+		{ "Setting", s => Setting( s ) },
+		{ "Shortcut", s => Page<PageShortcut>( s ) },
+		{ "Custom", s => Custom( s ) },
+		{ "Rome", s => { PageRome p = Page<PageRome>( s, "Popup3", "R" ); p.m_Button[1] = Child<Button>( p, "m_Button[1]" ); p.m_Button[1].onClick.AddListener( p.OnChangePage ); } },
+		{ "Popup", s => CatPopup( s ) },
+		{ "Popup2", s => Page<PagePopup>( s ) },
+		{ "Popup3", s => Page<PagePopup>( s, "", "Return" ) },
+		{ "Popup4", s => Page<PagePopup>( s, "", "Return" ).m_gRome = new GameObject[3] },
+	};
+
+	/// <summary>Engine.SceneTable: builds scene <paramref name="name"/>, false for an unknown name.</summary>
+	public static bool Build( string name )
+	{
+		Action<string> make;
+		if( !TABLE.TryGetValue( name, out make ) ) return false;
+		make( name );
+		return true;
+	}
+
+	// A page root (Canvas + page component) with its name, button targets and hot keys (comma lists),
+	// close key, number of pages the close hides and whether closing brings back the menu music.
+	static T Page<T>( string name, string scenes = "", string keys = "", string close = "Escape", int closeNum = 1, bool bgm = false ) where T : PageAbstract
+	{
+		GameObject obj = new GameObject( typeof(T).Name );
+		obj.AddComponent<Canvas>();
+		T page = obj.AddComponent<T>();
+		page.m_strName = name;
+		string[] s = scenes.Split( ',' ), k = keys.Split( ',' );
+		for( int i = 0; i < PageAbstract.MAX_BUTTON; i++ )
+		{
+			page.m_strScene[i] = i < s.Length ? s[i] : "";
+			page.m_strButton[i] = i < k.Length ? k[i] : "";
+		}
+		page.m_strClose = close;
+		page.m_nCloseNum = closeNum;
+		page.m_bCloseChangeBgm = bgm;
+		return page;
+	}
+
+	static T Child<T>( Component parent, string name, bool active = true ) where T : Component
+	{
+		GameObject obj = new GameObject( name );
+		obj.transform.SetParent( parent.transform, false );
+		obj.SetActive( active );
+		return obj.AddComponent<T>();
+	}
+
+	// Toggles in field `field` (an array, or one Toggle) wired to their handler (argument: the index);
+	// states '1'/'0', a leading 'g' puts them in one ToggleGroup.
+	static void Toggles( PageAbstract page, string field, string states, Action<int> handler )
+	{
+		ToggleGroup group = states[0] == 'g' ? Child<ToggleGroup>( page, field + "Group" ) : null;
+		states = states.TrimStart( 'g' );
+		Toggle[] toggles = new Toggle[states.Length];
+		for( int i = 0; i < toggles.Length; i++ )
+		{
+			int n = i;
+			toggles[i] = Child<Toggle>( page, field + "[" + i + "]" );
+			toggles[i].isOn = states[i] == '1';
+			toggles[i].group = group;
+			toggles[i].onValueChanged.AddListener( b => handler( n ) );
+		}
+		Set( page, field, toggles );
+	}
+
+	// Effect objects in field `field`, one per "name:time:alpha:run_time".
+	static void Effects( PageAbstract page, string field, params string[] specs )
+	{
+		GameObject[] objs = new GameObject[specs.Length];
+		for( int i = 0; i < specs.Length; i++ )
+		{
+			string[] v = specs[i].Split( ':' );
+			Effect e = Child<Effect>( page, field + "[" + i + "]" );
+			e.gameObject.AddComponent<Image>();
+			e.effect_name = v[0];
+			e.time = float.Parse( v[1], CultureInfo.InvariantCulture );
+			e.alpha = float.Parse( v[2], CultureInfo.InvariantCulture );
+			e.run_time = float.Parse( v[3], CultureInfo.InvariantCulture );
+			objs[i] = e.gameObject;
+		}
+		Set( page, field, objs );
+	}
+
+	static void Set<T>( PageAbstract page, string field, T[] values )
+	{
+		System.Reflection.FieldInfo f = page.GetType().GetField( field );
+		f.SetValue( page, f.FieldType.IsArray ? (object)values : values[0] );
+	}
+
+	static ValueList[] Lists( int n, int m )
+	{
+		ValueList[] lists = new ValueList[n];
+		for( int i = 0; i < n; i++ ) lists[i] = new ValueList( new List<Text>( new Text[m] ) );
+		return lists;
+	}
+
+	static T Keyboard<T>( T page ) where T : PageAbstract
+	{
+		Child<Keyboard>( page, "Keyboard" );
+		return page;
+	}
+
+	static PageFirst Sound( PageFirst p )
+	{
+		Toggles( p, "m_Sound", "11", n => { if( n == 0 ) p.OnChangeBgm(); else p.OnChangeSE(); } );
+		return p;
+	}
+
+	// An input field whose label is the page's m_Text[i].
+	static InputField Field( PageRegist p, string name, int i )
+	{
+		MyInputField f = Child<MyInputField>( p, name );
+		f.textComponent = p.m_Text[i] = Child<Text>( f, "m_Text[" + i + "]" );
+		return f;
+	}
+
+	static void MakeTouch()
+	{
+		new GameObject( "Main Camera" ).AddComponent<Camera>();
+		new GameObject( "EventSystem" ).AddComponent<EventSystem>();
+		Touch touch = new GameObject( "Touch" ).AddComponent<Touch>();
+		Notice notice = Child<Notice>( touch, "Notice" );
+		notice.m_Touch = touch;
+		notice.m_Panel = Child<Image>( notice, "m_Panel", false );
+		notice.m_Panel2 = Child<Image>( notice, "m_Panel2", false );
+		notice.m_Panel3 = Child<Image>( notice, "m_Panel3", false );
+		for( int i = 0; i < 3; i++ ) notice.m_Text[i] = Child<Text>( notice.m_Panel, "m_Text[" + i + "]" );
+		for( int i = 0; i < 2; i++ ) notice.m_Image[i] = Child<Image>( notice.m_Panel, "m_Image[" + i + "]" );
+		for( int i = 0; i < 2; i++ ) notice.m_Text2[i] = Child<Text>( notice.m_Panel2, "m_Text2[" + i + "]" );
+		notice.m_Message = Child<Text>( notice.m_Panel3, "m_Message" );
+
+		PageTouch p = Page<PageTouch>( "Touch", "Course,Course,Course,Course", "F,J,K,L", "", 0 );
+		for( int i = 0; i < 6; i++ ) p.m_Cat2[i] = Child<Image>( p, "m_Cat2[" + i + "]" );
+		for( int i = 0; i < 6; i++ ) p.m_Cat2[i].enabled = false;
+		Toggles( p, "m_Sound", "11", n => { if( n == 0 ) p.OnChangeBgm(); else p.OnChangeSE(); } );
+		Toggles( p, "m_Toggle", "g10", p.OnChangeCat );
+	}
+
+	static void Course( string s, string scenes, string keys )
+	{
+		PageCourse p = Page<PageCourse>( s, scenes, keys );
+		p.m_ButtonText = new Text[3];
+		p.m_rtButton = new RectTransform[4];
+		Toggles( p, "m_Check", "00", n => { if( n == 0 ) p.OnCheckChanged(); else p.OnCheckChanged2(); } );
+		Toggles( p, "m_Simple", "1", n => p.OnSimpleItemChanged() );
+	}
+
+	static void Low( string s )
+	{
+		PageLow p = Keyboard( Page<PageLow>( s, "", "", "Escape", 1, true ) );
+		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
+		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3" );
+	}
+
+	static void Topic2( string s, int images )
+	{
+		PageTopic2 p = Page<PageTopic2>( s, "", "Return", "Escape", 2, true );
+		p.m_Image = new Image[images];
+		p.m_Button[1] = Child<Button>( p, "m_Button[1]", false );
+	}
+
+	static void High( PageHigh p )
+	{
+		p.m_BestText = new Text[2];
+		p.m_Input = Lists( 5, 4 );
+		p.m_Bar = Lists( 5, 4 );
+	}
+
+	static void Tuto( string s )
+	{
+		PageTuto p = Page<PageTuto>( s, "", "", "", 1 );
+		p.m_CloseButton = Child<Button>( p, "m_CloseButton", false );
+		p.m_Hand = Child<Image>( p, "m_Hand", false ).gameObject;
+		p.m_gKeyboard = Child<Keyboard>( p, "m_gKeyboard", false ).gameObject;
+		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
+		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3", "warn2:0.1:0:0" );
+		Toggles( p, "m_Toggle", "g01", p.OnToggleChanged );
+	}
+
+	static void Setting( string s )
+	{
+		PageSetting p = Page<PageSetting>( s, "Rome", "R" );
+		Toggles( p, "m_RomeToggle", "g10", p.OnRomeToggle );
+		Toggles( p, "m_AnimeToggle", "g10", p.OnAnimeToggle );
+		Toggles( p, "m_BgmToggle", "g1000", p.OnBgmToggle );
+	}
+
+	static void Custom( string s )
+	{
+		PageCustom p = Page<PageCustom>( s );
+		Toggles( p, "m_Toggle", "g10", p.OnToggleChanged );
+		Toggles( p, "m_Toggle2", "g10", p.OnToggleChanged2 );
+		Action[] checks = { p.OnCheckChanged, p.OnCheckChanged2, p.OnCheckChanged3, p.OnCheckChanged4, p.OnCheckChanged5 };
+		Toggles( p, "m_Check", "11111", n => checks[n]() );
+	}
+
+	static void CatPopup( string s )
+	{
+		PageCatPopup p = Page<PageCatPopup>( s );
+		p.m_Alpha = new Image[3];
+		p.m_Finger = new Image[8];
+		Effects( p, "m_gEffect", "cat:0.05:0:0.5", "cat:0.05:0:0.5", "cat:0.05:0:0.5" );
+		Toggles( p, "m_Toggle", "0", n => p.OnCatHandChanged() );
+	}
+}
