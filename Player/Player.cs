@@ -17,7 +17,8 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class Player
 {
-	public const float STEP = 0.1f;		// seconds per frame, per key press
+	public const float STEP = 0.1f;		// seconds per frame
+	public const int KEY = 5;			// frames per key press (the typing engines pause 0.3 s after a hit)
 	const float SETTLE = 1f, CAP = 60f;
 
 	static readonly string[] SPECIAL = { "Enter:Return:\n", "Esc:Escape", "BS:Backspace:\b", "Tab:Tab", "Up:UpArrow",
@@ -75,12 +76,12 @@ public class Player
 				}
 				else if( name == "RightClick" )
 				{
-					Engine.Frame( STEP, "", 1 );
+					Press( "", 1 );
 				}
 				else
 				{
 					string[] s = SPECIAL.First( x => x.Split( ':' )[0] == name ).Split( ':' );
-					Engine.Frame( STEP, s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Code ).ToArray() );
+					Press( s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Code ).ToArray() );
 				}
 			}
 		}
@@ -97,7 +98,14 @@ public class Player
 		if( name == null && p >= 0 ) name = new string( PUNCT.Substring( p + 1 ).TakeWhile( char.IsLetter ).ToArray() );
 		KeyCode code;
 		if( name != null && Enum.TryParse( name, out code ) ) keys.Add( code );
-		Engine.Frame( STEP, c.ToString(), -1, keys.ToArray() );
+		Press( c.ToString(), -1, keys.ToArray() );
+	}
+
+	// One frame with the press, then frames without input until the key's time is up.
+	static void Press( string chars, int mouse, params KeyCode[] keys )
+	{
+		Engine.Frame( STEP, chars, mouse, keys );
+		for( int i = 1; i < KEY; i++ ) Engine.Frame( STEP );
 	}
 
 	static KeyCode Code( string name )
@@ -128,7 +136,7 @@ public class Player
 		if( words[0] == "toggle" )
 		{
 			Toggle toggle = (Toggle)Find( page, words[1], typeof(Toggle) );
-			toggle.isOn = !toggle.isOn;
+			if( toggle.interactable ) toggle.isOn = !toggle.isOn;
 			return;
 		}
 		if( words[0] == "click" )
@@ -160,6 +168,7 @@ public class Player
 	{
 		foreach( Component c in obj.GetComponents<Component>() )
 		{
+			if( c is Selectable && !((Selectable)c).interactable ) return;
 			if( c is Button ) ((Button)c).onClick.Invoke();
 			else if( c is Toggle ) ((Toggle)c).isOn = !((Toggle)c).isOn;
 			else if( c is InputField ) ((InputField)c).Select();
@@ -220,6 +229,7 @@ public class Player
 			foreach( Notice notice in root.GetComponentsInChildren<Notice>( false ) ) Texts( sb, notice.gameObject, "notice " );
 		}
 		Texts( sb, GameObject.Find( "JOKER" ), "JOKER " );
+		if( UnityEngine.Screen.fullScreen ) sb.Append( "full screen\n" );
 		m_nSound = Since( sb, "sound", SoundPlayer.Record, m_nSound );
 		m_nUrl = Since( sb, "url", Application.OpenedURLs, m_nUrl );
 		m_nEvent = Since( sb, "analytics", UnityEngine.Analytics.Analytics.Events, m_nEvent );
@@ -239,11 +249,11 @@ public class Player
 		}
 	}
 
-	// An image showing a letter of the typing engines' glyph set ("Alpha/<style>/<n>") prints as "[letter]".
+	// An image showing a letter of the typing engines' glyphs ("Alpha/<style>/<n>") or the cat game's ("Pink/<n>") prints as "[letter]".
 	static string Glyph( Image image )
 	{
 		string[] s = image == null || image.sprite == null ? new string[0] : image.sprite.name.Split( '/' );
-		return s.Length == 3 && s[0] == "Alpha" ? "[" + GLYPHS[int.Parse( s[2] )] + "]" : null;
+		return s.Length > 1 && (s[0] == "Alpha" || s[0] == "Pink") ? "[" + GLYPHS[int.Parse( s[s.Length - 1] )] + "]" : null;
 	}
 
 	// The on-screen keyboard's key labels are left out of the print.

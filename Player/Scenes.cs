@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -80,12 +81,27 @@ public static class Scenes
 		return page;
 	}
 
-	static T Child<T>( Component parent, string name, bool active = true ) where T : Component
+	static GameObject Obj( Component parent, string name, bool active = true )
 	{
 		GameObject obj = new GameObject( name );
 		obj.transform.SetParent( parent.transform, false );
 		obj.SetActive( active );
-		return obj.AddComponent<T>();
+		return obj;
+	}
+
+	// Children of `parent` for the page's field `field` (the elements `idx` of an array field, all if none given).
+	static void Under<T>( Component page, GameObject parent, string field, params int[] idx ) where T : Component
+	{
+		System.Reflection.FieldInfo f = page.GetType().GetField( field );
+		Array a = f.GetValue( page ) as Array;
+		if( a == null ) f.SetValue( page, Child<T>( parent.transform, field ) );
+		else if( idx.Length == 0 ) idx = Enumerable.Range( 0, a.Length ).ToArray();
+		foreach( int i in idx ) a.SetValue( Child<T>( parent.transform, field + "[" + i + "]" ), i );
+	}
+
+	static T Child<T>( Component parent, string name, bool active = true ) where T : Component
+	{
+		return Obj( parent, name, active ).AddComponent<T>();
 	}
 
 	// Toggles in field `field` (an array, or one Toggle) wired to their handler (argument: the index);
@@ -164,13 +180,11 @@ public static class Scenes
 		Touch touch = new GameObject( "Touch" ).AddComponent<Touch>();
 		Notice notice = Child<Notice>( touch, "Notice" );
 		notice.m_Touch = touch;
-		notice.m_Panel = Child<Image>( notice, "m_Panel", false );
-		notice.m_Panel2 = Child<Image>( notice, "m_Panel2", false );
-		notice.m_Panel3 = Child<Image>( notice, "m_Panel3", false );
-		for( int i = 0; i < 3; i++ ) notice.m_Text[i] = Child<Text>( notice.m_Panel, "m_Text[" + i + "]" );
-		for( int i = 0; i < 2; i++ ) notice.m_Image[i] = Child<Image>( notice.m_Panel, "m_Image[" + i + "]" );
-		for( int i = 0; i < 2; i++ ) notice.m_Text2[i] = Child<Text>( notice.m_Panel2, "m_Text2[" + i + "]" );
-		notice.m_Message = Child<Text>( notice.m_Panel3, "m_Message" );
+		// its three panels start hidden: achievements, notes, messages
+		Under<Text>( notice, (notice.m_Panel = Child<Image>( notice, "m_Panel", false )).gameObject, "m_Text" );
+		Under<Image>( notice, notice.m_Panel.gameObject, "m_Image" );
+		Under<Text>( notice, (notice.m_Panel2 = Child<Image>( notice, "m_Panel2", false )).gameObject, "m_Text2" );
+		Under<Text>( notice, (notice.m_Panel3 = Child<Image>( notice, "m_Panel3", false )).gameObject, "m_Message" );
 
 		PageTouch p = Page<PageTouch>( "Touch", "Course,Course,Course,Course", "F,J,K,L", "", 0 );
 		for( int i = 0; i < 6; i++ ) p.m_Cat2[i] = Child<Image>( p, "m_Cat2[" + i + "]" );
@@ -191,6 +205,17 @@ public static class Scenes
 	static void Low( string s )
 	{
 		PageLow p = Keyboard( Page<PageLow>( s, "", "", "Escape", 1, true ) );
+		if( s == "Low" )
+		{
+			// one-letter display in m_Typing[0], five-letter display in m_Typing[1]; gauge styles m_Gage, m_Gage2
+			p.m_Typing = new GameObject[] { Obj( p, "m_Typing[0]" ), Obj( p, "m_Typing[1]" ) };
+			Under<Image>( p, p.m_Typing[0], "m_Image", 0 );
+			Under<Image>( p, p.m_Typing[1], "m_Image", 1, 2, 3, 4, 5 );
+			Under<Text>( p, p.m_Typing[1], "m_Input" );
+			Under<Text>( p, p.m_Typing[1], "m_Bar" );
+		}
+		Under<Text>( p, p.m_Gage = Obj( p, "m_Gage" ), "m_GageText" );
+		Under<Text>( p, p.m_Gage2 = Obj( p, "m_Gage2" ), "m_GageText2" );
 		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
 		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3" );
 	}
@@ -200,6 +225,14 @@ public static class Scenes
 		PageTopic2 p = Page<PageTopic2>( s, "", "Return", "Escape", 2, true );
 		p.m_Image = new Image[images];
 		p.m_Button[1] = Child<Button>( p, "m_Button[1]", false );
+		// the results show in m_Result: lesson results in m_Low, speed results in m_Middle
+		p.m_Result = Child<Image>( p, "m_Result" );
+		if( s == "Topic3" ) Under<Text>( p, p.m_Result.gameObject, "m_ResultText", 0, 1, 2 );
+		else
+		{
+			Under<Text>( p, p.m_Low = Obj( p.m_Result, "m_Low" ), "m_ResultText", 0, 1, 2, 3 );
+			Under<Text>( p, p.m_Middle = Obj( p.m_Result, "m_Middle" ), "m_ResultText", 4, 5, 6 );
+		}
 	}
 
 	static void High( PageHigh p )
@@ -213,7 +246,12 @@ public static class Scenes
 	{
 		PageTuto p = Page<PageTuto>( s, "", "", "", 1 );
 		p.m_CloseButton = Child<Button>( p, "m_CloseButton", false );
-		p.m_Hand = Child<Image>( p, "m_Hand", false ).gameObject;
+		// the home-row drill shows in m_Frame, the word drills in m_Frame2
+		Under<Image>( p, p.m_Frame = Obj( p, "m_Frame", false ), "m_Home" );
+		Under<Text>( p, p.m_Frame2 = Obj( p, "m_Frame2", false ), "m_Input" );
+		Under<Text>( p, p.m_Frame2, "m_Bar" );
+		Under<Image>( p, p.m_Frame2, "m_Image" );
+		p.m_Hand = Obj( p, "m_Hand", false );
 		p.m_gKeyboard = Child<Keyboard>( p, "m_gKeyboard", false ).gameObject;
 		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
 		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3", "warn2:0.1:0:0" );
@@ -242,6 +280,11 @@ public static class Scenes
 		PageCatPopup p = Page<PageCatPopup>( s );
 		p.m_Alpha = new Image[3];
 		p.m_Finger = new Image[8];
+		// the game's controls show in m_gAfter once it is unlocked; the Tab hint only while playing
+		Under<Text>( p, p.m_gAfter = Obj( p, "m_gAfter" ), "m_ButtonText" );
+		Under<Text>( p, p.m_gAfter, "m_TouchText" );
+		Under<Text>( p, p.m_gAfter, "m_TabText" );
+		p.m_TabText.enabled = false;
 		Effects( p, "m_gEffect", "cat:0.05:0:0.5", "cat:0.05:0:0.5", "cat:0.05:0:0.5" );
 		Toggles( p, "m_Toggle", "0", n => p.OnCatHandChanged() );
 	}

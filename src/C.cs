@@ -15,15 +15,10 @@ public static class C
 		if (!b) Debug.Log("ASSERT failed: " + System.Environment.StackTrace);
 	}
 
-	//	%d %s と幅指定（%4d, %-2d）、%%
+	//	%d と幅指定（%4d, %2d）
 	public static string sprintf(string format, params object[] args)
 	{
 		int n = 0;
-		return Regex.Replace(format, "%(-?)(\\d*)([ds%])", m => {
-			if (m.Groups[3].Value == "%") return "%";
-			string s	= args[n++].ToString();
-			int width	= m.Groups[2].Length > 0 ? int.Parse(m.Groups[2].Value) : 0;
-			return m.Groups[1].Length > 0 ? s.PadRight(width) : s.PadLeft(width);
-		});
+		return Regex.Replace(format, "%(\\d*)d", m => args[n++].ToString().PadLeft(m.Groups[1].Length > 0 ? int.Parse(m.Groups[1].Value) : 0));
 	}
 }

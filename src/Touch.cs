@@ -1,12 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 // ゲーム全体の管理（ページの重なり、メニュー状態、セーブデータ、音、通知、画像、実績、スピードテスト）
-public partial class Touch : MonoBehaviour
+public class Touch : MonoBehaviour
 {
 	const int		MAX_MENU	= 8;
 	const int		MAX_CAT		= 6;
@@ -19,7 +20,7 @@ public partial class Touch : MonoBehaviour
 	int[]			m_nSpeedData = { -1, -1, -1, -1, -1, -1 };
 	int[]			m_nCatID = new int[MAX_CAT];
 	Sprite[]		m_sptAlpha;
-	string[][]		m_strAchieve = new string[ACHIEVE_MAX][];	// id: kind, arg, num, reward, text, reward text
+	string[][]		m_strAchieve = new string[ACHIEVE_MAX][];	// achieve.txt の行（id, 種類, 引数, 目標, 報酬, "1行目|2行目", 報酬の説明）
 	string[]		m_strArea;
 	string			m_strDark;
 	User			m_User;
@@ -51,11 +52,10 @@ public partial class Touch : MonoBehaviour
 		CreateAlpha(0);
 		m_strArea = LoadText("area").Split('\n');
 		m_strDark = LoadText("bkgnd");
-		// achieve.txt: id, kind, arg, num, reward, text ("line1|line2") and reward text, tab separated
 		foreach (string line in LoadText("achieve").Split('\n'))
 		{
 			string[] str = line.Split('\t');
-			m_strAchieve[int.Parse(str[0])] = new string[] { str[1], str[2], str[3], str[4], str[5], str.Length > 6 ? str[6] : string.Empty };
+			m_strAchieve[int.Parse(str[0])] = str;
 		}
 
 		// 通知は Touch シーンの "Notice"
@@ -128,34 +128,37 @@ public partial class Touch : MonoBehaviour
 		return page == GetPage(0);
 	}
 
-	// 上のページを一枚ずつ消して nKeep 枚にし、hidden の後に scenes を順に読み込む（途中は Skip）
+	// 上のページを消して nKeep 枚になるのを待ち、hidden の後に scenes を読み込む（最後以外は Skip で即表示）
 	IEnumerator CoChange(int nKeep, Action hidden, bool bHold, params string[] scenes)
 	{
 		LoadScene = true;
+		PageAbstract page = GetLastPage();
+		for (int i = GetPageNum(); i > nKeep; i--)
+		{
+			page.Hide();
+			page = GetPrevPage(page);
+		}
 		while (GetPageNum() > nKeep)
 		{
-			int num = GetPageNum();
-			GetLastPage().Hide();
-			while (GetPageNum() == num)
-			{
-				yield return null;
-			}
+			yield return null;
 		}
 		if (hidden != null)
 		{
 			hidden();
 		}
-		for (int i = 0; i < scenes.Length; i++)
+		Skip = (scenes.Length > 1);
+		foreach (string scene in scenes)
 		{
-			int num = GetPageNum();
-			Skip = (i < scenes.Length - 1);
-			SceneManager.LoadSceneAsync(scenes[i], LoadSceneMode.Additive);
-			while (GetPageNum() == num)
+			SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+		}
+		for (int i = 1; i <= scenes.Length; i++)
+		{
+			while (GetPageNum() < nKeep + i)
 			{
 				yield return null;
 			}
+			Skip = (i < scenes.Length - 1);
 		}
-		Skip = false;
 		if (scenes.Length == 0)
 		{
 			LoadScene = false;
@@ -489,36 +492,36 @@ public partial class Touch : MonoBehaviour
 
 	public string[] GetAchieveArray(int id)
 	{
-		return m_strAchieve[id][4].Split('|');
+		return m_strAchieve[id][5].Split('|');
 	}
 
 	public string GetAchieveText(int id)
 	{
-		return m_strAchieve[id][4].Replace("|", "");
+		return m_strAchieve[id][5].Replace("|", "");
 	}
 
 	public string GetRewardText(int id)
 	{
-		return m_strAchieve[id][5];
+		return (m_strAchieve[id].Length > 6) ? m_strAchieve[id][6] : string.Empty;
 	}
 
 	public int GetAchieveNum(int id)
 	{
-		return int.Parse(m_strAchieve[id][2]);
+		return int.Parse(m_strAchieve[id][3]);
 	}
 
 	public int GetReward(int id)
 	{
-		return int.Parse(m_strAchieve[id][3]);
+		return int.Parse(m_strAchieve[id][4]);
 	}
 
 	// 進み具合（GetAchieveNum まで）
 	public int GetAchievePass(int id)
 	{
 		User user = GetUser();
-		int arg = int.Parse(m_strAchieve[id][1]);
+		int arg = int.Parse(m_strAchieve[id][2]);
 		int pass = 0;
-		switch (m_strAchieve[id][0])
+		switch (m_strAchieve[id][1])
 		{
 		case "tuto":	pass = user.m_bTuto[arg] ? 1 : 0; break;
 		case "play":	pass = user.m_nPlayNum[arg]; break;
@@ -677,5 +680,298 @@ public partial class Touch : MonoBehaviour
 	public string GetAreaText(int id)
 	{
 		return m_strArea[id];
+	}
+
+	// 日本語入力（ローマ字表、エンジン、文章）
+	const int ROME_NUM = 200;
+
+	TypeRome m_TypeRome;
+	TypeRome2 m_TypeRome2;
+	TypeRomes m_TypeRomes;
+	string[][] m_strRomeTbl;
+	string[] m_strKanaTbl;
+	Dictionary<char, char> m_KanaKey;
+	string[] m_strJapanese;
+	List<string>[,] m_LowList;
+	Dictionary<string, string> m_HighText2;
+
+	// Resources/Data/<name>.txt の行（空行と // で始まる行は除く）
+	List<string> LoadLines(string name)
+	{
+		List<string> list = new List<string>();
+		foreach (string s in Resources.Load<TextAsset>("Data/" + name).text.Split('\n'))
+		{
+			string str = s.TrimEnd('\r');
+			if (str.Length > 0 && !str.StartsWith("//"))
+			{
+				list.Add(str);
+			}
+		}
+		return list;
+	}
+
+	void LoadRome()
+	{
+		if (m_strRomeTbl != null)
+		{
+			return;
+		}
+		m_strRomeTbl = new string[ROME_NUM][];
+		m_strKanaTbl = new string[ROME_NUM];
+		foreach (string s in LoadLines("rome"))
+		{
+			string[] str = s.Split(' ');
+			m_strRomeTbl[int.Parse(str[0])] = new List<string>(str).GetRange(1, str.Length - 1).ToArray();
+		}
+		foreach (string s in LoadLines("kana"))
+		{
+			string[] str = s.Split(' ');
+			m_strKanaTbl[int.Parse(str[0])] = str[1];
+		}
+		m_KanaKey = new Dictionary<char, char>();
+		foreach (string s in LoadLines("kanakey"))
+		{
+			if (s.Length == 2)
+			{
+				m_KanaKey[s[0]] = s[1];
+			}
+		}
+		m_strJapanese = LoadLines("japanese").ToArray();
+		m_LowList = new List<string>[7, 3];
+		for (int i = 0; i < 7; i++)
+		{
+			for (int j = 0; j < 3; j++)
+			{
+				m_LowList[i, j] = new List<string>();
+			}
+		}
+		foreach (string s in LoadLines("low3"))
+		{
+			string[] str = s.Split(new char[] { ' ' }, 3);
+			m_LowList[int.Parse(str[0]), int.Parse(str[1])].Add(str[2]);
+		}
+		m_HighText2 = new Dictionary<string, string>();
+		foreach (string s in LoadLines("high2"))
+		{
+			string[] str = s.Split('\t');
+			m_HighText2[str[0]] = str[1];
+		}
+	}
+
+	public TypeRome GetTypeRome()
+	{
+		LoadRome();
+		if (m_TypeRome == null)
+		{
+			m_TypeRome = new TypeRome();
+			m_TypeRome.SetRome(m_strRomeTbl);
+			m_TypeRome.SetKana(m_strKanaTbl);
+			m_TypeRome.SetKanaData(m_KanaKey);
+			m_TypeRome.SetMiddleFile(m_strJapanese);
+			m_TypeRome.SetTouch(this);
+			m_TypeRome.SetSprite(m_sptAlpha);
+		}
+		// the user's choices, read live (the save data may have been replaced)
+		m_TypeRome.SetRomeID(GetUser().m_nRomeID);
+		return m_TypeRome;
+	}
+
+	public TypeRome2 GetTypeRome2()
+	{
+		LoadRome();
+		if (m_TypeRome2 == null)
+		{
+			m_TypeRome2 = new TypeRome2();
+			m_TypeRome2.SetRome(m_strRomeTbl);
+			m_TypeRome2.SetKana(m_strKanaTbl);
+			m_TypeRome2.SetKanaData(m_KanaKey);
+			m_TypeRome2.SetLowFile(m_LowList);
+			m_TypeRome2.SetTouch(this);
+			m_TypeRome2.SetSprite(m_sptAlpha);
+		}
+		m_TypeRome2.SetRomeID(GetUser().m_nRomeID);
+		return m_TypeRome2;
+	}
+
+	public TypeRomes GetTypeRomes()
+	{
+		LoadRome();
+		if (m_TypeRomes == null)
+		{
+			m_TypeRomes = new TypeRomes();
+			m_TypeRomes.SetRome(m_strRomeTbl);
+			m_TypeRomes.SetKana(m_strKanaTbl);
+			m_TypeRomes.SetKanaData(m_KanaKey);
+			m_TypeRomes.SetTouch(this);
+			m_TypeRomes.SetSprite(m_sptAlpha);
+		}
+		m_TypeRomes.SetRomeID(GetUser().m_nRomeID);
+		return m_TypeRomes;
+	}
+
+	// かな入力のキー配列（キーの文字 → 半角カナ）
+	public Dictionary<char, char> GetKanaKey()
+	{
+		LoadRome();
+		return m_KanaKey;
+	}
+
+	// 現在の上級タイトルの日本語文章（'$'で行区切り）
+	public string GetHighText2()
+	{
+		LoadRome();
+		string str;
+		if (m_HighText2.TryGetValue(GetHighTitle(), out str))
+		{
+			return str;
+		}
+		return string.Empty;
+	}
+
+	// ローマ字表
+	public string GetRome(int id)
+	{
+		LoadRome();
+		return m_strRomeTbl[id][GetUser().m_nRomeID[id]];
+	}
+	public string GetJP(int id)
+	{
+		LoadRome();
+		return TypeRome.ToHira(m_strKanaTbl[id]);
+	}
+	public bool IsChangeRome(int id)
+	{
+		LoadRome();
+		return m_strRomeTbl[id] != null && m_strRomeTbl[id].Length >= 2;
+	}
+	public void PlusRomeID(int id)
+	{
+		LoadRome();
+		int[] nRomeID = GetUser().m_nRomeID;
+		nRomeID[id] = (nRomeID[id] + 1) % m_strRomeTbl[id].Length;
+		SaveUser();
+	}
+	public void ResetRomeID()
+	{
+		int[] nRomeID = GetUser().m_nRomeID;
+		for (int i = 0; i < nRomeID.Length; i++)
+		{
+			nRomeID[i] = 0;
+		}
+		SaveUser();
+	}
+
+	// English typing engines and their texts (part of Touch).
+	TypeHome m_TypeHome;
+	TypeWord m_TypeWord;
+	TypeWord2 m_TypeWord2;
+	TypeWords m_TypeWords;
+	string[] m_strWord;
+	SortInfo[] m_WordInfo;
+	Dictionary<string, string> m_HighText;
+	string m_strHighTitle = string.Empty;
+	string m_strWeakKey = string.Empty;
+
+	public TypeHome GetTypeHome()
+	{
+		if (m_TypeHome == null)
+		{
+			m_TypeHome = new TypeHome();
+			m_TypeHome.SetTouch(this);
+			m_TypeHome.SetSprite(m_sptAlpha);
+		}
+		return m_TypeHome;
+	}
+	public TypeWord GetTypeWord()
+	{
+		if (m_TypeWord == null)
+		{
+			LoadWord();
+			m_TypeWord = new TypeWord();
+			m_TypeWord.SetWord(m_strWord, m_WordInfo);
+			m_TypeWord.SetTouch(this);
+			m_TypeWord.SetSprite(m_sptAlpha);
+		}
+		return m_TypeWord;
+	}
+	public TypeWord2 GetTypeWord2()
+	{
+		if (m_TypeWord2 == null)
+		{
+			LoadWord();
+			m_TypeWord2 = new TypeWord2();
+			m_TypeWord2.SetWord(m_strWord, m_WordInfo);
+			m_TypeWord2.SetTouch(this);
+			m_TypeWord2.SetSprite(m_sptAlpha);
+		}
+		return m_TypeWord2;
+	}
+	public TypeWords GetTypeWords()
+	{
+		if (m_TypeWords == null)
+		{
+			m_TypeWords = new TypeWords();
+			m_TypeWords.SetTouch(this);
+			m_TypeWords.SetSprite(m_sptAlpha);
+		}
+		return m_TypeWords;
+	}
+	// words.txt: one "word,meaning,reading" a line; the table is ordered by word length.
+	void LoadWord()
+	{
+		if (m_strWord != null) return;
+		m_strWord = Resources.Load<TextAsset>("Data/words").text.Replace("\r", "").Trim().Split('\n');
+		m_WordInfo = new SortInfo[m_strWord.Length];
+		for (int i = 0; i < m_strWord.Length; i++)
+		{
+			m_WordInfo[i].nID = i;
+			m_WordInfo[i].nLength = m_strWord[i].Split(',')[0].Length;
+		}
+		m_WordInfo = m_WordInfo.OrderBy(w => w.nLength).ToArray();
+	}
+	public void SetHighTitle(string title)
+	{
+		m_strHighTitle = title;
+	}
+	public string GetHighTitle()
+	{
+		return m_strHighTitle;
+	}
+	// high.txt: blocks split by an empty line; a block's first line is its title, the rest the lines to type.
+	public string GetHighText()
+	{
+		if (m_HighText == null)
+		{
+			m_HighText = new Dictionary<string, string>();
+			string text = Resources.Load<TextAsset>("Data/high").text.Replace("\r", "");
+			foreach (string block in text.Split(new string[] { "\n\n" }, System.StringSplitOptions.RemoveEmptyEntries))
+			{
+				string s = block.Trim('\n');
+				m_HighText[s.Substring(0, s.IndexOf('\n'))] = s;
+			}
+		}
+		return m_HighText[m_strHighTitle];
+	}
+	public int GetSpeedID(int count)
+	{
+		return UnityEngine.Random.Range(0, count);
+	}
+	// Speed bands 0 (fastest) to 3, per minute: English characters, Japanese keystrokes (PageLesson's 神/凄腕 rates).
+	public int GetHighClearID(int speed)
+	{
+		int[] border = GetMenu(1) == 0 ? new int[] { 320, 270, 150 } : new int[] { 340, 280, 160 };
+		for (int i = 0; i < border.Length; i++)
+		{
+			if (speed >= border[i]) return i;
+		}
+		return border.Length;
+	}
+	public void SetWeakKey(string str)
+	{
+		m_strWeakKey = str;
+	}
+	public string GetWeakKey()
+	{
+		return m_strWeakKey;
 	}
 }
