@@ -48,7 +48,7 @@ public class Player
 
 	public static PageAbstract Front { get { Touch touch = Touch; return touch == null || touch.GetPageNum() == 0 ? null : touch.GetPage( touch.GetPageNum() - 1 ); } }
 
-	/// <summary>Feeds one input line (keys, {special}, {wait N}, !Method args, !toggle NAME) and returns the screen.</summary>
+	/// <summary>Feeds one input line (keys, {special}, {wait N}, !Method args, !toggle NAME, !click NAME) and returns the screen.</summary>
 	public string Send( string line )
 	{
 		float waited = 0;
@@ -70,9 +70,8 @@ public class Player
 				i = end;
 				if( name.StartsWith( "wait " ) )
 				{
-					float sec = float.Parse( name.Substring( 5 ), CultureInfo.InvariantCulture );
-					for( float t = 0; t < sec; t += STEP ) Engine.Frame( STEP );
-					waited = sec;
+					waited = float.Parse( name.Substring( 5 ), CultureInfo.InvariantCulture );
+					for( int n = (int)Math.Round( waited / STEP ); n > 0; n-- ) Engine.Frame( STEP );
 				}
 				else if( name == "RightClick" )
 				{
@@ -129,7 +128,7 @@ public class Player
 		}
 	}
 
-	// "!Method args" on the front page, or "!toggle NAME" flipping one of its toggles.
+	// "!Method args" on the front page, "!toggle NAME" flipping one of its toggles or "!click NAME" clicking an object.
 	void Call( string[] words )
 	{
 		PageAbstract page = Front;
@@ -184,15 +183,11 @@ public class Player
 		if( type == typeof(int) ) return int.TryParse( word, out n ) ? (object)n : null;
 		if( type == typeof(bool) ) return bool.TryParse( word, out b ) ? (object)b : null;
 		if( type == typeof(float) ) return float.Parse( word, CultureInfo.InvariantCulture );
-		if( typeof(BaseEventData).IsAssignableFrom( type ) )
-		{
-			Component c = (Component)Find( page, word, typeof(Transform) );
-			return c == null ? null : new PointerEventData( EventSystem.current ) { pointerPress = c.gameObject };
-		}
-		return null;
+		Component c = typeof(BaseEventData).IsAssignableFrom( type ) ? (Component)Find( page, word, typeof(Transform) ) : null;
+		return c == null ? null : new PointerEventData( EventSystem.current ) { pointerPress = c.gameObject };
 	}
 
-	// A field of the page ("m_Sound[1]", "m_Check") or the first object whose path or name is NAME ("NAME#k": the k-th).
+	// A field of the page ("m_Sound[1]", "m_Simple") or the first shown object whose path ends in NAME ("NAME#k": the k-th).
 	static object Find( PageAbstract page, string name, Type type )
 	{
 		string[] part = name.Split( '[', ']' );
@@ -205,7 +200,7 @@ public class Player
 		}
 		string[] hash = name.Split( '#' );
 		int k = hash.Length > 1 ? int.Parse( hash[1] ) : 0;
-		return page.GetComponentsInChildren( type, true ).Where( c => Path( page.transform, ((Component)c).transform ).EndsWith( hash[0] ) ).ElementAtOrDefault( k );
+		return page.GetComponentsInChildren( type, false ).Where( c => Path( page.transform, ((Component)c).transform ).EndsWith( hash[0] ) ).ElementAtOrDefault( k );
 	}
 
 	static string Path( Transform root, Transform t )

@@ -10,7 +10,15 @@ public static class Program
 		string line;
 		while( (line = Console.ReadLine()) != null )
 		{
-			Console.Write( "> " + line + "\n" + player.Send( line ) );
+			Console.Write( "> " + line + "\n" );
+			try
+			{
+				Console.Write( player.Send( line ) );
+			}
+			catch( Exception e )
+			{
+				Console.Write( "?? " + e.GetBaseException().Message + "\n" );
+			}
 		}
 	}
 }

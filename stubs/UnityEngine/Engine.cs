@@ -348,7 +348,7 @@ namespace UnityEngine
 			s_Routines.RemoveAll(r => r.m_Owner.m_bDestroyed || !r.m_Owner.m_Go.activeInHierarchy);
 		}
 
-		private static bool IsEngine(Type t)
+		internal static bool IsEngine(Type t)
 		{
 			return t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 		}

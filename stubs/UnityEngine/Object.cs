@@ -130,6 +130,8 @@ namespace UnityEngine
 		internal Component GetOrAdd(Type type)
 		{
 			Component c = Get(type);
+			// a script asked for on a part of a prefab is the one on the prefab above it
+			for (Transform t = transform.m_Parent; c == null && m_bAuto && !Engine.IsEngine(type) && t != null; t = t.m_Parent) c = t.m_Go.Get(type);
 			if (c == null && m_bAuto && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) c = AddComponent(type);
 			return c;
 		}
