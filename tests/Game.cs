@@ -5,6 +5,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test: a fresh save folder, the Player started from scene Start, and what it printed.
 public abstract class Game : IDisposable
@@ -67,7 +70,7 @@ public abstract class Game : IDisposable
 
 	protected string Send(params string[] lines)
 	{
-		foreach (string line in lines) Print(m_Player.Send(line));
+		foreach (string line in lines) { m_Log.Append("> " + line + "\n"); Print(m_Player.Send(line)); }
 		return m_strScreen;
 	}
 
@@ -80,16 +83,27 @@ public abstract class Game : IDisposable
 	// "Touch > Course > Lesson"
 	protected string Stack { get { return m_strScreen.Split('\n')[0].Substring(3); } }
 
-	// The shown text of the object whose path ends with `name`, without rich-text tags; null if not shown.
+	// The shown text of the front page's object whose path ends with `name`, without rich-text tags; null if not shown.
 	protected string Text(string name)
 	{
-		Match m = Regex.Match(m_strScreen, "^(?:[^\n]*/)?" + Regex.Escape(name) + ": (.*)$", RegexOptions.Multiline);
+		Match m = Regex.Match(m_strScreen, "^(?!notice |JOKER )(?:[^\n]*/)?" + Regex.Escape(name) + ": (.*)$", RegexOptions.Multiline);
 		return m.Success ? Strip(m.Groups[1].Value) : null;
 	}
 
 	static string Strip(string s)
 	{
 		return Regex.Replace(s, "<[^>]*>", "");
+	}
+
+	// From a lesson's Topic page: three clears in a row, then back to Topic.
+	protected void Pass()
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			Send("{Enter}");
+			Type();
+		}
+		Send("{Enter}");
 	}
 
 	// Types what the front page asks for until it leaves the page (or `max` lines were sent);
@@ -111,13 +125,13 @@ public abstract class Game : IDisposable
 	protected string Shown()
 	{
 		string glyph = Text("m_Image[0]");
-		Match bar = Regex.Match(m_strScreen, @"^m_Bar\[(\d)\](\.List\[0\])?: ([^\n]*_[^\n]*)$", RegexOptions.Multiline);
+		Match bar = Regex.Match(m_strScreen, @"^(?:[^\n]*/)?m_Bar\[(\d)\](\.List\[0\])?: ([^\n]*_[^\n]*)$", RegexOptions.Multiline);
 		string cursor = Strip(bar.Groups[3].Value);
 		string part = bar.Groups[2].Success ? Text("m_InputPart[" + bar.Groups[1].Value + "]") : Text("m_InputPart") ?? Text("m_Input");
 		if (glyph == null && bar.Success && part != null) return part.Substring(cursor.IndexOf('_')).ToLower();
 		glyph = glyph ?? Text("m_Home");
 		if (glyph != null && glyph.StartsWith("[")) return glyph.Substring(1, 1).ToLower();
-		Match area = Regex.Match(m_strScreen, @"^m_Input\[(\d)\]\.List\[\d\]: .*cyan", RegexOptions.Multiline);
+		Match area = Regex.Match(m_strScreen, @"^(?:[^\n]*/)?m_Input\[(\d)\]\.List\[\d\]: .*cyan", RegexOptions.Multiline);
 		string n = area.Success ? area.Groups[1].Value : null;
 		string line = Text(n == null ? "m_Text" : "m_Text[" + n + "]"), typed = n == null ? Text("m_Input[0]")
 			: string.Concat(Enumerable.Range(0, 4).Select(k => Text("m_Input[" + n + "].List[" + k + "]")));
