@@ -197,6 +197,7 @@ public static class Scenes
 	{
 		PageCourse p = Page<PageCourse>( s, scenes, keys );
 		p.m_ButtonText = new Text[3];
+		for( int i = 0; i < 3; i++ ) p.m_ButtonText[i] = Child<Text>( p.m_Button[i] = Child<Button>( p, "m_Button[" + i + "]" ), "m_ButtonText[" + i + "]" );
 		p.m_rtButton = new RectTransform[4];
 		Toggles( p, "m_Check", "00", n => { if( n == 0 ) p.OnCheckChanged(); else p.OnCheckChanged2(); } );
 		Toggles( p, "m_Simple", "1", n => p.OnSimpleItemChanged() );

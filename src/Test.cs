@@ -557,7 +557,7 @@ public class TypeWord : My.Type
 	public void RefreshInput()
 	{
 		//---------------------------------
-		// モード０
+		// モード１
 		if ( m_Mode == MODE.MODE1 ) {
 			// 今回のラインを赤くする
 			int now = m_nNow / 20;
@@ -592,7 +592,7 @@ public class TypeWord : My.Type
 				}
 			}
 
-		} // MODE.MODE0
+		} // MODE.MODE1
 
 		//---------------------------------
 		// モード２
@@ -674,7 +674,7 @@ public class TypeWord : My.Type
 	void RefreshInputArea( int nArea )
 	{
 		//---------------------------------
-		// モード０
+		// モード１
 		m_sbInput.Length = 0;
 		int		nBefCheck = 0;
 		// Runs of misses (check 2) in a row are wrapped in a single red tag, and each tag opened
