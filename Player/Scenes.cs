@@ -197,7 +197,12 @@ public static class Scenes
 	{
 		PageCourse p = Page<PageCourse>( s, scenes, keys );
 		p.m_ButtonText = new Text[3];
-		for( int i = 0; i < 3; i++ ) p.m_ButtonText[i] = Child<Text>( p.m_Button[i] = Child<Button>( p, "m_Button[" + i + "]" ), "m_ButtonText[" + i + "]" );
+		for( int i = 0; i < 3; i++ )
+		{
+			// a button: its background image and its label (with an outline)
+			(p.m_Button[i] = Child<Button>( p, "m_Button[" + i + "]" )).gameObject.AddComponent<Image>();
+			(p.m_ButtonText[i] = Child<Text>( p.m_Button[i], "m_ButtonText[" + i + "]" )).gameObject.AddComponent<Outline>();
+		}
 		p.m_rtButton = new RectTransform[4];
 		Toggles( p, "m_Check", "00", n => { if( n == 0 ) p.OnCheckChanged(); else p.OnCheckChanged2(); } );
 		Toggles( p, "m_Simple", "1", n => p.OnSimpleItemChanged() );
