@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -17,16 +17,11 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class Player
 {
-	public const float STEP = 0.1f;		// seconds per frame
-	public const int KEY = 5;			// frames per key press (the typing engines pause 0.3 s after a hit)
-	const float SETTLE = 1f, CAP = 60f;
+	const float STEP = 0.1f, SETTLE = 1f, CAP = 60f;	// seconds per frame; least and most seconds a line settles
+	const int KEY = 5;			// frames per key press (the typing engines pause 0.3 s after a hit)
 
 	static readonly string[] SPECIAL = { "Enter:Return:\n", "Esc:Escape", "BS:Backspace:\b", "Tab:Tab", "Up:UpArrow",
 		"Down:DownArrow", "PgUp:PageUp", "PgDn:PageDown", "F11:F11", "Shift+Enter:LeftShift,Return:\n", "Shift+0:LeftShift,Alpha0" };
-	static readonly string PUNCT = " Space!Exclaim\"DoubleQuote#Hash$Dollar%Percent&Ampersand'Quote(LeftParen)RightParen*Asterisk"
-		+ "+Plus,Comma-Minus.Period/Slash:Colon;Semicolon<Less=Equals>Greater?Question@At[LeftBracket\\Backslash]RightBracket"
-		+ "^Caret_Underscore`BackQuote";
-
 	const string GLYPHS = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789!-+%=()<>,.?[]@";
 
 	int m_nSound, m_nUrl, m_nEvent;
@@ -39,16 +34,15 @@ public class Player
 			if( m.IsDefined( typeof(RuntimeInitializeOnLoadMethodAttribute), false ) ) m.Invoke( null, null );
 		}
 		Engine.SceneTable = Scenes.Build;
-		m_nSound = SoundPlayer.Record.Count;
 		SceneManager.LoadSceneAsync( "Start", LoadSceneMode.Additive );
 		Settle( 0 );
 	}
 
 	public static Touch Touch { get { GameObject obj = GameObject.Find( "Touch" ); return obj == null ? null : obj.GetComponent<Touch>(); } }
 
-	public static PageAbstract Front { get { Touch touch = Touch; return touch == null || touch.GetPageNum() == 0 ? null : touch.GetPage( touch.GetPageNum() - 1 ); } }
+	static PageAbstract Front { get { Touch touch = Touch; return touch == null || touch.GetPageNum() == 0 ? null : touch.GetPage( touch.GetPageNum() - 1 ); } }
 
-	/// <summary>Feeds one input line (keys, {special}, {wait N}, !Method args, !toggle NAME, !click NAME) and returns the screen.</summary>
+	/// <summary>Feeds one input line (keys, {special}, {wait N}, !Method args, !click NAME) and returns the screen.</summary>
 	public string Send( string line )
 	{
 		float waited = 0;
@@ -80,7 +74,7 @@ public class Player
 				else
 				{
 					string[] s = SPECIAL.First( x => x.Split( ':' )[0] == name ).Split( ':' );
-					Press( s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Code ).ToArray() );
+					Press( s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Enum.Parse<KeyCode> ).ToArray() );
 				}
 			}
 		}
@@ -88,15 +82,12 @@ public class Player
 		return Screen();
 	}
 
-	void Key( char c )
+	// A typed character with its key (a printable key's code is its ASCII code, letters lower case); Shift for upper case.
+	static void Key( char c )
 	{
 		List<KeyCode> keys = new List<KeyCode>();
 		if( char.IsUpper( c ) ) keys.Add( KeyCode.LeftShift );
-		int p = PUNCT.IndexOf( c );
-		string name = c < 128 && char.IsLetter( c ) ? char.ToUpper( c ).ToString() : char.IsDigit( c ) && c < 128 ? "Alpha" + c : null;
-		if( name == null && p >= 0 ) name = new string( PUNCT.Substring( p + 1 ).TakeWhile( char.IsLetter ).ToArray() );
-		KeyCode code;
-		if( name != null && Enum.TryParse( name, out code ) ) keys.Add( code );
+		if( c < 128 ) keys.Add( (KeyCode)char.ToLower( c ) );
 		Press( c.ToString(), -1, keys.ToArray() );
 	}
 
@@ -107,57 +98,37 @@ public class Player
 		for( int i = 1; i < KEY; i++ ) Engine.Frame( STEP );
 	}
 
-	static KeyCode Code( string name )
-	{
-		return (KeyCode)Enum.Parse( typeof(KeyCode), name );
-	}
-
 	// Frames of STEP until nothing is pending, the loading screen is gone, the front page is still and SETTLE has
 	// passed; while a load or a web request is pending, time stands still (the wait is real, so runs are repeatable).
-	void Settle( float waited )
+	static void Settle( float waited )
 	{
 		Stopwatch real = Stopwatch.StartNew();
 		for( float t = waited; t < CAP && real.Elapsed.TotalSeconds < CAP; )
 		{
 			PageAbstract front = Front;
 			bool busy = Engine.Busy;
-			if( !busy && t >= SETTLE && front != null && !front.Transition && !Engine.RootObjects.Any( o => o.GetComponents<ReadyTouch>().Length > 0 ) ) break;
+			if( !busy && t >= SETTLE && front != null && !front.Transition && GameObject.Find( "Loading" ) == null ) break;
 			Engine.Frame( busy ? 0 : STEP );
 			if( busy ) Thread.Sleep( 1 );
 			else t += STEP;
 		}
 	}
 
-	// "!Method args" on the front page, "!toggle NAME" flipping one of its toggles or "!click NAME" clicking an object.
-	void Call( string[] words )
+	// "!Method args" on the front page, or "!click NAME" (also "!toggle NAME") clicking one of its objects.
+	static void Call( string[] words )
 	{
 		PageAbstract page = Front;
-		if( words[0] == "toggle" )
+		if( words[0] == "click" || words[0] == "toggle" )
 		{
-			Toggle toggle = (Toggle)Find( page, words[1], typeof(Toggle) );
-			if( toggle.interactable ) toggle.isOn = !toggle.isOn;
-			return;
-		}
-		if( words[0] == "click" )
-		{
-			Click( ((Component)Find( page, words[1], typeof(Transform) )).gameObject );
+			Click( Find( page, words[1] ) );
 			return;
 		}
 		foreach( MethodInfo m in page.GetType().GetMethods().Where( x => x.Name == words[0] && x.GetParameters().Length == words.Length - 1 ) )
 		{
-			ParameterInfo[] pars = m.GetParameters();
-			object[] args = new object[pars.Length];
-			bool ok = true;
-			for( int i = 0; i < pars.Length && ok; i++ )
-			{
-				args[i] = Arg( page, pars[i].ParameterType, words[i + 1] );
-				ok = args[i] != null;
-			}
-			if( ok )
-			{
-				m.Invoke( page, args );
-				return;
-			}
+			object[] args = m.GetParameters().Select( (p, i) => Arg( page, p.ParameterType, words[i + 1] ) ).ToArray();
+			if( args.Contains( null ) ) continue;
+			m.Invoke( page, args );
+			return;
 		}
 		throw new ArgumentException( "no method " + string.Join( " ", words ) + " on " + page.m_strName );
 	}
@@ -171,24 +142,21 @@ public class Player
 			if( c is Button ) ((Button)c).onClick.Invoke();
 			else if( c is Toggle ) ((Toggle)c).isOn = !((Toggle)c).isOn;
 			else if( c is InputField ) ((InputField)c).Select();
-			else if( c is EventTrigger ) ((EventTrigger)c).OnPointerClick( new PointerEventData( EventSystem.current ) { pointerPress = obj } );
+			else if( c is EventTrigger ) ((EventTrigger)c).OnPointerClick( new PointerEventData { pointerPress = obj } );
 		}
 	}
 
+	// A number, or for an event argument the object clicked.
 	static object Arg( PageAbstract page, Type type, string word )
 	{
 		int n;
-		bool b;
-		if( type == typeof(string) ) return word;
 		if( type == typeof(int) ) return int.TryParse( word, out n ) ? (object)n : null;
-		if( type == typeof(bool) ) return bool.TryParse( word, out b ) ? (object)b : null;
-		if( type == typeof(float) ) return float.Parse( word, CultureInfo.InvariantCulture );
-		Component c = typeof(BaseEventData).IsAssignableFrom( type ) ? (Component)Find( page, word, typeof(Transform) ) : null;
-		return c == null ? null : new PointerEventData( EventSystem.current ) { pointerPress = c.gameObject };
+		GameObject obj = type == typeof(BaseEventData) ? Find( page, word ) : null;
+		return obj == null ? null : new PointerEventData { pointerPress = obj };
 	}
 
 	// A field of the page ("m_Sound[1]", "m_Simple") or the first shown object whose path ends in NAME ("NAME#k": the k-th).
-	static object Find( PageAbstract page, string name, Type type )
+	static GameObject Find( PageAbstract page, string name )
 	{
 		string[] part = name.Split( '[', ']' );
 		FieldInfo f = page.GetType().GetField( part[0] );
@@ -196,11 +164,11 @@ public class Player
 		{
 			object v = f.GetValue( page );
 			if( v is Array ) v = ((Array)v).GetValue( int.Parse( part[1] ) );
-			return type == typeof(Transform) ? ((v as GameObject) != null ? (object)((GameObject)v).transform : v) : v;
+			return v as GameObject ?? ((Component)v).gameObject;
 		}
 		string[] hash = name.Split( '#' );
-		int k = hash.Length > 1 ? int.Parse( hash[1] ) : 0;
-		return page.GetComponentsInChildren( type, false ).Where( c => Path( page.transform, ((Component)c).transform ).EndsWith( hash[0] ) ).ElementAtOrDefault( k );
+		return page.gameObject.GetComponentsInChildren<Transform>().Where( t => Path( page.transform, t ).EndsWith( hash[0] ) )
+			.Select( t => t.gameObject ).ElementAtOrDefault( hash.Length > 1 ? int.Parse( hash[1] ) : 0 );
 	}
 
 	static string Path( Transform root, Transform t )
@@ -219,10 +187,7 @@ public class Player
 		for( int i = 0; touch != null && i < touch.GetPageNum(); i++ ) pages.Add( touch.GetPage( i ).m_strName );
 		sb.Append( "== " ).Append( string.Join( " > ", pages ) ).Append( '\n' );
 		Texts( sb, Front == null ? null : Front.gameObject, "" );
-		foreach( GameObject root in Engine.RootObjects.ToList() )
-		{
-			foreach( Notice notice in root.GetComponentsInChildren<Notice>( false ) ) Texts( sb, notice.gameObject, "notice " );
-		}
+		Texts( sb, GameObject.Find( "Notice" ), "notice " );
 		Texts( sb, GameObject.Find( "JOKER" ), "JOKER " );
 		if( UnityEngine.Screen.fullScreen ) sb.Append( "full screen\n" );
 		m_nSound = Since( sb, "sound", SoundPlayer.Record, m_nSound );
@@ -233,8 +198,8 @@ public class Player
 
 	static void Texts( StringBuilder sb, GameObject obj, string head )
 	{
-		if( obj == null || !obj.activeInHierarchy ) return;
-		foreach( Graphic g in obj.GetComponentsInChildren<Graphic>( false ) )
+		if( obj == null ) return;
+		foreach( Graphic g in obj.GetComponentsInChildren<Graphic>() )
 		{
 			string s = g is Text ? ((Text)g).text.Replace( "\n", "\\n" ) : Glyph( g as Image );
 			if( g.enabled && !string.IsNullOrEmpty( s ) && !InKeyboard( g.transform ) )

@@ -16,9 +16,9 @@ public static class Scenes
 	{
 		{ "Start", s => new GameObject( "Loading" ).AddComponent<ReadyTouch>() },
 		{ "Touch", s => MakeTouch() },
-		{ "First", s => Sound( Page<PageFirst>( s, "", "", "", 0 ) ) },
-		{ "First2", s => { PageFirst p = Sound( Page<PageFirst>( s, "", "", "", 0 ) ); Toggles( p, "m_Toggle", "g10", p.OnToggleChanged ); } },
-		{ "First3", s => Sound( Page<PageFirst>( s, "", "", "", 0 ) ) },
+		{ "First", s => First( s ) },
+		{ "First2", s => { PageFirst p = First( s ); Toggles( p, "m_Toggle", "g10", p.OnToggleChanged ); } },
+		{ "First3", s => First( s ) },
 		{ "Course", s => Course( s, "Lesson,Lesson,Lesson", "F,J,K" ) },
 		{ "Course2", s => Course( s, "Speed,Rank", "F,R" ) },
 		{ "Lesson", s => { PageLesson p = Page<PageLesson>( s, "", "R" ); Toggles( p, "m_Simple", "1", n => p.OnSimpleClearChanged() ); } },
@@ -26,17 +26,17 @@ public static class Scenes
 		{ "Low", s => Low( s ) },
 		{ "Low2", s => Low( s ) },
 		{ "Low3", s => Low( s ) },
-		{ "Middle", s => Keyboard( Page<PageMiddle>( s, "", "", "Escape", 1, true ) ) },
-		{ "Middle2", s => Keyboard( Page<PageMiddle>( s, "", "", "Escape", 1, true ) ) },
+		{ "Middle", s => Keyboard( Play<PageMiddle>( s ) ) },
+		{ "Middle2", s => Keyboard( Play<PageMiddle>( s ) ) },
 		{ "Topic2", s => Topic2( s, 5 ) },
 		{ "Topic3", s => Topic2( s, 6 ) },
 		{ "Topic4", s => Page<PageTopic3>( s, "", "Return", "Escape", 2, true ).m_Image = new Image[1] },
 		{ "HighMenu", s => { PageHighMenu p = Page<PageHighMenu>( s, "", "1,2,3,4,5,6" ); Toggles( p, "m_Tab", "g100000", p.OnTabChanged ); } },
-		{ "High", s => High( Page<PageHigh>( s, "", "", "Escape", 1, true ) ) },
-		{ "High2", s => High( Page<PageHigh>( s, "", "", "Escape", 1, true ) ) },
-		{ "Speed", s => Keyboard( Page<PageSpeed>( s, "", "", "Escape", 1, true ) ) },
-		{ "Speed2", s => Keyboard( Page<PageSpeed2>( s, "", "", "Escape", 1, true ) ) },
-		{ "Speed3", s => { PageSpeed3 p = Page<PageSpeed3>( s, "", "", "Escape", 1, true ); p.m_Input = Lists( 5, 4 ); p.m_Bar = Lists( 5, 4 ); } },
+		{ "High", s => High( Play<PageHigh>( s ) ) },
+		{ "High2", s => High( Play<PageHigh>( s ) ) },
+		{ "Speed", s => Keyboard( Play<PageSpeed>( s ) ) },
+		{ "Speed2", s => Keyboard( Play<PageSpeed2>( s ) ) },
+		{ "Speed3", s => { PageSpeed3 p = Play<PageSpeed3>( s ); p.m_Input = Lists( 5, 4 ); p.m_Bar = Lists( 5, 4 ); } },
 		{ "Rank", s => Page<PageRank>( s, "Regist", "Return" ) },
 		{ "Regist", s => { PageRegist p = Page<PageRegist>( s, "", "Return" ); p.m_InputName = Field( p, "m_InputName", 0 ); Field( p, "Comment", 1 ); } },
 		{ "Regist2", s => Page<PageRegist2>( s ) },
@@ -45,12 +45,15 @@ public static class Scenes
 		{ "Setting", s => Setting( s ) },
 		{ "Shortcut", s => Page<PageShortcut>( s ) },
 		{ "Custom", s => Custom( s ) },
-		{ "Rome", s => { PageRome p = Page<PageRome>( s, "Popup3", "R" ); p.m_Button[1] = Child<Button>( p, "m_Button[1]" ); p.m_Button[1].onClick.AddListener( p.OnChangePage ); } },
+		{ "Rome", s => Page<PageRome>( s, "Popup3", "R" ) },
 		{ "Popup", s => CatPopup( s ) },
 		{ "Popup2", s => Page<PagePopup>( s ) },
 		{ "Popup3", s => Page<PagePopup>( s, "", "Return" ) },
 		{ "Popup4", s => Page<PagePopup>( s, "", "Return" ).m_gRome = new GameObject[3] },
 	};
+
+	// The typing pages' effects: hit, miss, and the warning that shows until stopped.
+	static readonly string[] HIT = { "0.05:0.3", "0.05:0.3", "0.1:0" };
 
 	/// <summary>Engine.SceneTable: builds scene <paramref name="name"/>, false for an unknown name.</summary>
 	public static bool Build( string name )
@@ -69,16 +72,18 @@ public static class Scenes
 		obj.AddComponent<Canvas>();
 		T page = obj.AddComponent<T>();
 		page.m_strName = name;
-		string[] s = scenes.Split( ',' ), k = keys.Split( ',' );
-		for( int i = 0; i < PageAbstract.MAX_BUTTON; i++ )
-		{
-			page.m_strScene[i] = i < s.Length ? s[i] : "";
-			page.m_strButton[i] = i < k.Length ? k[i] : "";
-		}
+		scenes.Split( ',' ).CopyTo( page.m_strScene, 0 );
+		keys.Split( ',' ).CopyTo( page.m_strButton, 0 );
 		page.m_strClose = close;
 		page.m_nCloseNum = closeNum;
 		page.m_bCloseChangeBgm = bgm;
 		return page;
+	}
+
+	// A typing page: Escape closes it and brings back the menu music.
+	static T Play<T>( string s ) where T : PageAbstract
+	{
+		return Page<T>( s, "", "", "Escape", 1, true );
 	}
 
 	static GameObject Obj( Component parent, string name, bool active = true )
@@ -122,7 +127,7 @@ public static class Scenes
 		Set( page, field, toggles );
 	}
 
-	// Effect objects in field `field`, one per "name:time:alpha:run_time".
+	// Effect objects in field `field`, one per "time:run_time" (seconds a step; seconds it shows, 0 until stopped).
 	static void Effects( PageAbstract page, string field, params string[] specs )
 	{
 		GameObject[] objs = new GameObject[specs.Length];
@@ -131,10 +136,8 @@ public static class Scenes
 			string[] v = specs[i].Split( ':' );
 			Effect e = Child<Effect>( page, field + "[" + i + "]" );
 			e.gameObject.AddComponent<Image>();
-			e.effect_name = v[0];
-			e.time = float.Parse( v[1], CultureInfo.InvariantCulture );
-			e.alpha = float.Parse( v[2], CultureInfo.InvariantCulture );
-			e.run_time = float.Parse( v[3], CultureInfo.InvariantCulture );
+			e.time = float.Parse( v[0], CultureInfo.InvariantCulture );
+			e.run_time = float.Parse( v[1], CultureInfo.InvariantCulture );
 			objs[i] = e.gameObject;
 		}
 		Set( page, field, objs );
@@ -159,9 +162,16 @@ public static class Scenes
 		return page;
 	}
 
-	static PageFirst Sound( PageFirst p )
+	// The music and sound effect switches, both on.
+	static void Sound( PageAbstract p, Action bgm, Action se )
 	{
-		Toggles( p, "m_Sound", "11", n => { if( n == 0 ) p.OnChangeBgm(); else p.OnChangeSE(); } );
+		Toggles( p, "m_Sound", "11", n => ( n == 0 ? bgm : se )() );
+	}
+
+	static PageFirst First( string s )
+	{
+		PageFirst p = Page<PageFirst>( s, "", "", "", 0 );
+		Sound( p, p.OnChangeBgm, p.OnChangeSE );
 		return p;
 	}
 
@@ -175,11 +185,8 @@ public static class Scenes
 
 	static void MakeTouch()
 	{
-		new GameObject( "Main Camera" ).AddComponent<Camera>();
 		new GameObject( "EventSystem" ).AddComponent<EventSystem>();
-		Touch touch = new GameObject( "Touch" ).AddComponent<Touch>();
-		Notice notice = Child<Notice>( touch, "Notice" );
-		notice.m_Touch = touch;
+		Notice notice = Child<Notice>( new GameObject( "Touch" ).AddComponent<Touch>(), "Notice" );
 		// its three panels start hidden: achievements, notes, messages
 		Under<Text>( notice, (notice.m_Panel = Child<Image>( notice, "m_Panel", false )).gameObject, "m_Text" );
 		Under<Image>( notice, notice.m_Panel.gameObject, "m_Image" );
@@ -187,9 +194,7 @@ public static class Scenes
 		Under<Text>( notice, (notice.m_Panel3 = Child<Image>( notice, "m_Panel3", false )).gameObject, "m_Message" );
 
 		PageTouch p = Page<PageTouch>( "Touch", "Course,Course,Course,Course", "F,J,K,L", "", 0 );
-		for( int i = 0; i < 6; i++ ) p.m_Cat2[i] = Child<Image>( p, "m_Cat2[" + i + "]" );
-		for( int i = 0; i < 6; i++ ) p.m_Cat2[i].enabled = false;
-		Toggles( p, "m_Sound", "11", n => { if( n == 0 ) p.OnChangeBgm(); else p.OnChangeSE(); } );
+		Sound( p, p.OnChangeBgm, p.OnChangeSE );
 		Toggles( p, "m_Toggle", "g10", p.OnChangeCat );
 	}
 
@@ -210,7 +215,7 @@ public static class Scenes
 
 	static void Low( string s )
 	{
-		PageLow p = Keyboard( Page<PageLow>( s, "", "", "Escape", 1, true ) );
+		PageLow p = Keyboard( Play<PageLow>( s ) );
 		if( s == "Low" )
 		{
 			// one-letter display in m_Typing[0], five-letter display in m_Typing[1]; gauge styles m_Gage, m_Gage2
@@ -222,8 +227,8 @@ public static class Scenes
 		}
 		Under<Text>( p, p.m_Gage = Obj( p, "m_Gage" ), "m_GageText" );
 		Under<Text>( p, p.m_Gage2 = Obj( p, "m_Gage2" ), "m_GageText2" );
-		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
-		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3" );
+		Effects( p, "m_EffectObject", HIT );
+		Effects( p, "m_EffectObject2", HIT[0], HIT[1] );
 	}
 
 	static void Topic2( string s, int images )
@@ -259,8 +264,8 @@ public static class Scenes
 		Under<Image>( p, p.m_Frame2, "m_Image" );
 		p.m_Hand = Obj( p, "m_Hand", false );
 		p.m_gKeyboard = Child<Keyboard>( p, "m_gKeyboard", false ).gameObject;
-		Effects( p, "m_EffectObject", "hit:0.05:0:0.3", "miss:0.05:0:0.3", "warn:0.1:0:0" );
-		Effects( p, "m_EffectObject2", "hit2:0.05:0:0.3", "miss2:0.05:0:0.3", "warn2:0.1:0:0" );
+		Effects( p, "m_EffectObject", HIT );
+		Effects( p, "m_EffectObject2", HIT );
 		Toggles( p, "m_Toggle", "g01", p.OnToggleChanged );
 	}
 
@@ -291,7 +296,7 @@ public static class Scenes
 		Under<Text>( p, p.m_gAfter, "m_TouchText" );
 		Under<Text>( p, p.m_gAfter, "m_TabText" );
 		p.m_TabText.enabled = false;
-		Effects( p, "m_gEffect", "cat:0.05:0:0.5", "cat:0.05:0:0.5", "cat:0.05:0:0.5" );
+		Effects( p, "m_gEffect", "0.05:0.5", "0.05:0.5", "0.05:0.5" );
 		Toggles( p, "m_Toggle", "0", n => p.OnCatHandChanged() );
 	}
 }

@@ -35,6 +35,7 @@ public class Keyboard : MonoBehaviour {
 	private KeyInfo[]   m_KeyInfo;
 	private Image[]     m_Image;
 	private Effect      m_Effect;
+	private Touch       m_Touch;
 	private Dictionary<char, char>  m_KanaKey;      //  半角カナ → キーの文字
 	private int         m_nFocus    = -1;
 	private int         m_nShift    = -1;
@@ -46,10 +47,9 @@ public class Keyboard : MonoBehaviour {
 	{
 		//  かなのキー（Touch のかな配列を逆引き）
 		m_KanaKey   = new Dictionary<char, char>();
-		foreach (KeyValuePair<char, char> kv in GameObject.Find("Touch").GetComponent<Touch>().GetKanaKey()) {
-			if (!m_KanaKey.ContainsKey(kv.Value)) {
-				m_KanaKey.Add(kv.Value, kv.Key);
-			}
+		m_Touch     = GameObject.Find("Touch").GetComponent<Touch>();
+		foreach (KeyValuePair<char, char> kv in m_Touch.GetKanaKey()) {
+			m_KanaKey[kv.Value] = kv.Key;
 		}
 		m_KanaKey['ｰ']  = '\\';
 		m_KanaKey['ﾛ']  = '_';
@@ -58,7 +58,6 @@ public class Keyboard : MonoBehaviour {
 		m_Image     = new Image[s_strKey.Length];
 		for (int i = 0; i < s_strKey.Length; i++) {
 			m_KeyInfo[i]        = new KeyInfo();
-			m_KeyInfo[i].str    = s_strKey[i];
 			m_KeyInfo[i].finger = s_nFinger[i];
 			m_KeyInfo[i].pos    = KeyPos(i);
 
@@ -66,9 +65,8 @@ public class Keyboard : MonoBehaviour {
 			key.transform.SetParent(gameObject.transform, false);
 			key.transform.localPosition = m_KeyInfo[i].pos;
 			m_Image[i]      = key.AddComponent<Image>();
-			GameObject label = new GameObject("Text");
-			label.transform.SetParent(key.transform, false);
-			label.AddComponent<Text>().text = s_strKey[i];
+			int n           = i;
+			key.AddComponent<Button>().onClick.AddListener(() => m_Touch.TouchKey(this, n));
 		}
 
 		//  ヒント／打鍵エフェクト（点滅）
@@ -109,6 +107,13 @@ public class Keyboard : MonoBehaviour {
 			c   = SHIFT_BASE[n];
 		}
 		return Array.IndexOf(s_strKey, c.ToString());
+	}
+
+	//  キー n がその文字を打つキーか
+	public bool IsKey(char c, int n)
+	{
+		bool bShift;
+		return FindKey(c, out bShift) == n;
 	}
 
 	void Paint(int n)

@@ -29,6 +29,8 @@ public class Touch : MonoBehaviour
 	string			m_strBgm = string.Empty;
 	int				m_nHighMenu;
 	int				m_nSelTab;
+	Keyboard		m_TouchKeyboard;
+	int				m_nTouchKey;
 
 	public bool		Ready { get; set; }
 	public bool		Skip { get; private set; }
@@ -289,9 +291,9 @@ public class Touch : MonoBehaviour
 			{
 				m_User = FileController.Load<User>(Application.persistentDataPath);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-				m_User = null;
+				Debug.Log("セーブデータを読めません: " + e.Message);
 			}
 			if (m_User == null)
 			{
@@ -456,10 +458,22 @@ public class Touch : MonoBehaviour
 		}
 	}
 
-	// その文字のキーがこのフレームで押された（シフトの有無は問わない）
+	// このフレームに打たれた文字が c か
+	// 画面のキーボードで押されたキー（そのフレームの間）
+	public void TouchKey(Keyboard keyboard, int n)
+	{
+		m_TouchKeyboard = keyboard;
+		m_nTouchKey = n;
+	}
+
 	public bool IsKeyDown(char c)
 	{
-		return c < 0x80 && Input.GetKeyDown((KeyCode)char.ToLower(c));
+		return m_TouchKeyboard != null && m_TouchKeyboard.IsKey(c, m_nTouchKey);
+	}
+
+	void LateUpdate()
+	{
+		m_TouchKeyboard = null;
 	}
 
 	//-----------------------------------
@@ -682,7 +696,9 @@ public class Touch : MonoBehaviour
 		return m_strArea[id];
 	}
 
+	//-----------------------------------
 	// 日本語入力（ローマ字表、エンジン、文章）
+	//-----------------------------------
 	const int ROME_NUM = 200;
 
 	TypeRome m_TypeRome;
@@ -699,12 +715,11 @@ public class Touch : MonoBehaviour
 	List<string> LoadLines(string name)
 	{
 		List<string> list = new List<string>();
-		foreach (string s in Resources.Load<TextAsset>("Data/" + name).text.Split('\n'))
+		foreach (string s in LoadText(name).Split('\n'))
 		{
-			string str = s.TrimEnd('\r');
-			if (str.Length > 0 && !str.StartsWith("//"))
+			if (s.Length > 0 && !s.StartsWith("//"))
 			{
-				list.Add(str);
+				list.Add(s);
 			}
 		}
 		return list;
@@ -731,10 +746,7 @@ public class Touch : MonoBehaviour
 		m_KanaKey = new Dictionary<char, char>();
 		foreach (string s in LoadLines("kanakey"))
 		{
-			if (s.Length == 2)
-			{
-				m_KanaKey[s[0]] = s[1];
-			}
+			m_KanaKey[s[0]] = s[1];
 		}
 		m_strJapanese = LoadLines("japanese").ToArray();
 		m_LowList = new List<string>[7, 3];
@@ -770,9 +782,8 @@ public class Touch : MonoBehaviour
 			m_TypeRome.SetMiddleFile(m_strJapanese);
 			m_TypeRome.SetTouch(this);
 			m_TypeRome.SetSprite(m_sptAlpha);
+			m_TypeRome.SetRomeID(GetUser().m_nRomeID);
 		}
-		// the user's choices, read live (the save data may have been replaced)
-		m_TypeRome.SetRomeID(GetUser().m_nRomeID);
 		return m_TypeRome;
 	}
 
@@ -788,8 +799,8 @@ public class Touch : MonoBehaviour
 			m_TypeRome2.SetLowFile(m_LowList);
 			m_TypeRome2.SetTouch(this);
 			m_TypeRome2.SetSprite(m_sptAlpha);
+			m_TypeRome2.SetRomeID(GetUser().m_nRomeID);
 		}
-		m_TypeRome2.SetRomeID(GetUser().m_nRomeID);
 		return m_TypeRome2;
 	}
 
@@ -804,8 +815,8 @@ public class Touch : MonoBehaviour
 			m_TypeRomes.SetKanaData(m_KanaKey);
 			m_TypeRomes.SetTouch(this);
 			m_TypeRomes.SetSprite(m_sptAlpha);
+			m_TypeRomes.SetRomeID(GetUser().m_nRomeID);
 		}
-		m_TypeRomes.SetRomeID(GetUser().m_nRomeID);
 		return m_TypeRomes;
 	}
 
@@ -820,12 +831,7 @@ public class Touch : MonoBehaviour
 	public string GetHighText2()
 	{
 		LoadRome();
-		string str;
-		if (m_HighText2.TryGetValue(GetHighTitle(), out str))
-		{
-			return str;
-		}
-		return string.Empty;
+		return m_HighText2[GetHighTitle()];
 	}
 
 	// ローマ字表
@@ -861,7 +867,9 @@ public class Touch : MonoBehaviour
 		SaveUser();
 	}
 
-	// English typing engines and their texts (part of Touch).
+	//-----------------------------------
+	// 英語入力（エンジン、単語、長文）
+	//-----------------------------------
 	TypeHome m_TypeHome;
 	TypeWord m_TypeWord;
 	TypeWord2 m_TypeWord2;
@@ -916,11 +924,11 @@ public class Touch : MonoBehaviour
 		}
 		return m_TypeWords;
 	}
-	// words.txt: one "word,meaning,reading" a line; the table is ordered by word length.
+	// words.txt: 1行に「単語,意味,読み」（m_WordInfo は単語の長さの順）
 	void LoadWord()
 	{
 		if (m_strWord != null) return;
-		m_strWord = Resources.Load<TextAsset>("Data/words").text.Replace("\r", "").Trim().Split('\n');
+		m_strWord = LoadText("words").Split('\n');
 		m_WordInfo = new SortInfo[m_strWord.Length];
 		for (int i = 0; i < m_strWord.Length; i++)
 		{
@@ -937,14 +945,13 @@ public class Touch : MonoBehaviour
 	{
 		return m_strHighTitle;
 	}
-	// high.txt: blocks split by an empty line; a block's first line is its title, the rest the lines to type.
+	// high.txt: 空行で区切ったまとまり（1行目が題名、残りが入力する行）
 	public string GetHighText()
 	{
 		if (m_HighText == null)
 		{
 			m_HighText = new Dictionary<string, string>();
-			string text = Resources.Load<TextAsset>("Data/high").text.Replace("\r", "");
-			foreach (string block in text.Split(new string[] { "\n\n" }, System.StringSplitOptions.RemoveEmptyEntries))
+			foreach (string block in LoadText("high").Split(new string[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				string s = block.Trim('\n');
 				m_HighText[s.Substring(0, s.IndexOf('\n'))] = s;
@@ -956,7 +963,7 @@ public class Touch : MonoBehaviour
 	{
 		return UnityEngine.Random.Range(0, count);
 	}
-	// Speed bands 0 (fastest) to 3, per minute: English characters, Japanese keystrokes (PageLesson's 神/凄腕 rates).
+	// 速さの段階 0（最速）～3（1分あたり、英文は文字数、日本文は打鍵数）
 	public int GetHighClearID(int speed)
 	{
 		int[] border = GetMenu(1) == 0 ? new int[] { 320, 270, 150 } : new int[] { 340, 280, 160 };

@@ -307,7 +307,7 @@ public class TypeRome : My.Type
 	}
 	public void SetInputPos()
 	{
-		if (!m_bNormal || m_Chunk.Count == 0)
+		if (m_Chunk.Count == 0)
 		{
 			return;
 		}
@@ -322,10 +322,6 @@ public class TypeRome : My.Type
 	}
 	void DrawLine()
 	{
-		if (!m_bNormal)
-		{
-			return;
-		}
 		int n = m_bEnd ? m_Chunk.Count : m_nAccess;
 		string col = (m_bSpeed || m_Mode != MODE.MODE1) ? "blue" : "lime";
 		m_Text.text = Tint(m_strDisp, n > 0 ? m_Chunk[n - 1].nEnd : 0, col);
@@ -365,7 +361,7 @@ public class TypeRome : My.Type
 	public override void ErasePart(bool flag)
 	{
 		m_bErasePart = flag;
-		if (m_bNormal && m_Chunk.Count > 0)
+		if (m_Chunk.Count > 0)
 		{
 			m_Chunk[m_nAccess].part.ErasePart(flag);
 		}
@@ -510,7 +506,7 @@ public class TypeRome : My.Type
 		if (nRet != TypePart.IDLE)
 		{
 			DrawLine();
-			if (m_bMiddle && m_Keyboard != null)
+			if (m_bMiddle)
 			{
 				m_fInputTime = Time.time;
 				m_Keyboard.StopEffect();
@@ -522,7 +518,7 @@ public class TypeRome : My.Type
 	public override bool Update()
 	{
 		// 一定時間押していないとき
-		if (m_bMiddle && m_Keyboard != null && m_fInputTime != 0 && Time.time - m_fInputTime > 2 && !m_Keyboard.IsEffect())
+		if (m_bMiddle && m_fInputTime != 0 && Time.time - m_fInputTime > 2 && !m_Keyboard.IsEffect())
 		{
 			m_Keyboard.StartEffect();
 		}
@@ -541,7 +537,7 @@ public class TypeRome : My.Type
 	}
 	public override void End()
 	{
-		if (m_bMiddle && m_Keyboard != null)
+		if (m_bMiddle)
 		{
 			m_Keyboard.StopEffect();
 		}

@@ -92,6 +92,19 @@ public class CourseTests : Game
 	}
 
 	[Fact]
+	public void ATouchOnTheOnScreenKeyTypesTheCurrentCharacter()
+	{
+		Menu();
+		Send("K", "J", "1", "{Enter}");
+		string keys = "1234567890-^\\QWERTYUIOP@[ASDFGHJKL;:]ZXCVBNM,./_ ";
+		char c = Shown()[0];
+		Send("!click Key" + keys.IndexOf(c == 'q' ? 'W' : 'Q'));
+		Assert.Equal("_", Text("m_Input[0]"));
+		Send("!click Key" + keys.IndexOf(char.ToUpper(c)));
+		Assert.Equal(c + "_", Text("m_Input[0]"));
+	}
+
+	[Fact]
 	public void Job09_IntermediateJapaneseRecordsTheBestSpeed()
 	{
 		Saved(u => u.m_nConfig[4][0] = 1);

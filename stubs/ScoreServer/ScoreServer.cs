@@ -10,7 +10,7 @@ using System.Web;
 
 public class ScoreServer
 {
-	public const int RANK_MAX = 1000;
+	private const int RANK_MAX = 1000;	// ranks past this are not listed
 
 	private HttpListener m_Listener;
 	private string m_strVersion;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -31,12 +30,11 @@ namespace UnityEngine
 
 		internal static List<Scene> s_Scenes = new List<Scene>();
 		internal static List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-		internal static List<Object> s_Destroy = new List<Object>();
+		internal static List<GameObject> s_Destroy = new List<GameObject>();
 		internal static List<AsyncOperation> s_Web = new List<AsyncOperation>();
-		internal static bool s_bBuilding;
-		private static Scene s_Building;
-		private static List<KeyValuePair<string, AsyncOperation>> s_Load = new List<KeyValuePair<string, AsyncOperation>>();
-		private static List<KeyValuePair<Scene, AsyncOperation>> s_Unload = new List<KeyValuePair<Scene, AsyncOperation>>();
+		internal static Scene s_Building;
+		internal static List<string> s_Load = new List<string>();
+		internal static List<Scene> s_Unload = new List<Scene>();
 		private static List<Routine> s_Routines = new List<Routine>();
 		private static Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		private static int s_nFrame;
@@ -50,7 +48,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static IEnumerable<GameObject> RootObjects
+		internal static IEnumerable<GameObject> RootObjects
 		{
 			get
 			{
@@ -79,7 +77,6 @@ namespace UnityEngine
 			Input.Set("", -1, new KeyCode[0]);
 			Random.s_Rand = new System.Random(0);
 			Resources.s_Cache.Clear();
-			Screen.SetResolution(1024, 768, false);
 			Application.OpenedURLs.Clear();
 			Analytics.Analytics.Events.Clear();
 			if (Resetting != null) Resetting();
@@ -90,7 +87,7 @@ namespace UnityEngine
 			s_nFrame++;
 			Time.s_dTime += deltaTime;
 			if (Time.s_dTime <= 0) Time.s_dTime = 1e-3;
-			Input.Set(chars ?? "", mouseButtonDown, keys);
+			Input.Set(chars, mouseButtonDown, keys);
 
 			if (s_Load.Count > 0) LoadScene();
 
@@ -125,66 +122,32 @@ namespace UnityEngine
 				if (b.m_bStarted && Live(b)) Send(b, "LateUpdate", null);
 			}
 
-			foreach (KeyValuePair<Scene, AsyncOperation> u in s_Unload.ToArray())
+			foreach (Scene u in s_Unload.ToArray())
 			{
-				foreach (GameObject go in u.Key.m_Roots.ToArray()) Mark(go);
-				s_Scenes.Remove(u.Key);
-				u.Value.m_bDone = true;
+				foreach (GameObject go in u.m_Roots) Mark(go);
+				s_Scenes.Remove(u);
 			}
 			s_Unload.Clear();
-			foreach (Object o in s_Destroy.ToArray())
+			foreach (GameObject go in s_Destroy.ToArray())
 			{
-				GameObject go = o as GameObject;
-				if (go != null)
-				{
-					Transform t = go.transform;
-					if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
-					else if (go.m_Scene != null) go.m_Scene.m_Roots.Remove(go);
-					Mark(go);
-				}
-				else if (o is Component && !(o is Transform))
-				{
-					((Component)o).m_Go.m_Comps.Remove((Component)o);
-					o.m_bDestroyed = true;
-				}
+				go.transform.Detach();
+				Mark(go);
 			}
 			s_Destroy.Clear();
 			KillRoutines();
 		}
 
-		internal static AsyncOperation QueueLoad(string name)
-		{
-			AsyncOperation op = new AsyncOperation();
-			s_Load.Add(new KeyValuePair<string, AsyncOperation>(name, op));
-			return op;
-		}
-
-		internal static AsyncOperation QueueUnload(string name)
-		{
-			Scene s = s_Scenes.Find(x => x.m_strName == name && !s_Unload.Exists(u => u.Key == x));
-			if (s == null)
-			{
-				Debug.Log("Scene to unload is invalid: " + name);
-				return null;
-			}
-			AsyncOperation op = new AsyncOperation();
-			s_Unload.Add(new KeyValuePair<Scene, AsyncOperation>(s, op));
-			return op;
-		}
-
 		// Builds the scene through the host's table, fills what the table left empty, then Awake
 		private static void LoadScene()
 		{
-			KeyValuePair<string, AsyncOperation> load = s_Load[0];
+			Scene s = new Scene { m_strName = s_Load[0] };
 			s_Load.RemoveAt(0);
-			Scene s = new Scene { m_strName = load.Key };
 			s_Scenes.Add(s);
 			s_Building = s;
-			s_bBuilding = true;
 			bool bOK = false;
 			try
 			{
-				bOK = SceneTable != null && SceneTable(load.Key);
+				bOK = SceneTable(s.m_strName);
 				if (bOK)
 				{
 					foreach (GameObject go in s.m_Roots.ToArray()) FillTree(go);
@@ -194,37 +157,22 @@ namespace UnityEngine
 			{
 				Report(e);
 			}
-			s_bBuilding = false;
 			s_Building = null;
-			if (!bOK)
+			if (bOK)
 			{
-				Console.Error.WriteLine("Scene '" + load.Key + "' couldn't be loaded.");
-				foreach (GameObject go in s.m_Roots) Mark(go);
-				s_Scenes.Remove(s);
+				foreach (GameObject go in s.m_Roots.ToArray()) AwakeTree(go);
 			}
 			else
 			{
-				foreach (GameObject go in s.m_Roots.ToArray())
-				{
-					if (go.activeInHierarchy) AwakeTree(go);
-				}
+				Console.Error.WriteLine("Scene '" + s.m_strName + "' couldn't be loaded.");
+				s_Scenes.Remove(s);
 			}
-			load.Value.m_bDone = true;
 		}
 
 		// New objects go to the scene being built, else to the first loaded scene
 		internal static Scene ActiveScene()
 		{
-			if (s_Building != null) return s_Building;
-			if (s_Scenes.Count == 0) s_Scenes.Add(new Scene { m_strName = "" });
-			return s_Scenes[0];
-		}
-
-		internal static Scene SceneOf(GameObject go)
-		{
-			Transform t = go.transform;
-			while (t.m_Parent != null) t = t.m_Parent;
-			return t.m_Go.m_Scene;
+			return s_Building ?? s_Scenes[0];
 		}
 
 		private static void Mark(GameObject go)
@@ -254,7 +202,7 @@ namespace UnityEngine
 
 		internal static void AwakeTree(GameObject go)
 		{
-			if (s_bBuilding || !go.activeInHierarchy) return;
+			if (s_Building != null || !go.activeInHierarchy) return;
 			foreach (Component c in go.m_Comps.ToArray())
 			{
 				if (c is MonoBehaviour && !c.m_bDestroyed) Awake((MonoBehaviour)c);
@@ -309,11 +257,10 @@ namespace UnityEngine
 			Console.Error.WriteLine(e);
 		}
 
-		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator it)
+		internal static void StartRoutine(MonoBehaviour owner, IEnumerator it)
 		{
 			Routine r = new Routine { m_Owner = owner, m_It = it };
 			if (Step(r)) s_Routines.Add(r);
-			return new Coroutine();
 		}
 
 		private static bool Step(Routine r)
@@ -367,7 +314,7 @@ namespace UnityEngine
 		}
 
 		// Serialized fields left empty get what a scene would hold: "" for strings, a new child object named after
-		// the field for references, new instances for [Serializable] classes
+		// the field for references; the entries of [Serializable] objects the table gave are filled alike
 		internal static void Fill(object o, GameObject go, string prefix)
 		{
 			for (Type t = o.GetType(); t != null && t != typeof(object) && !IsEngine(t); t = t.BaseType)
@@ -376,16 +323,12 @@ namespace UnityEngine
 				{
 					Type ft = f.FieldType;
 					string n = prefix + f.Name;
-					if (ft.IsArray && Serialized(ft.GetElementType()))
+					// arrays (an unsized one gets length 0) and lists
+					Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+					if (et != null && Serialized(et))
 					{
-						Array a = (Array)f.GetValue(o) ?? Array.CreateInstance(ft.GetElementType(), 0);
-						for (int i = 0; i < a.Length; i++) a.SetValue(Value(a.GetValue(i), ft.GetElementType(), go, n + "[" + i + "]"), i);
-						f.SetValue(o, a);
-					}
-					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Serialized(ft.GetGenericArguments()[0]))
-					{
-						IList l = (IList)f.GetValue(o) ?? (IList)Activator.CreateInstance(ft);
-						for (int i = 0; i < l.Count; i++) l[i] = Value(l[i], ft.GetGenericArguments()[0], go, n + "[" + i + "]");
+						IList l = (IList)f.GetValue(o) ?? Array.CreateInstance(et, 0);
+						for (int i = 0; i < l.Count; i++) l[i] = Value(l[i], et, go, n + "[" + i + "]");
 						f.SetValue(o, l);
 					}
 					else if (Serialized(ft))
@@ -414,64 +357,13 @@ namespace UnityEngine
 				}
 				return Child(go, name).GetOrAdd(type);
 			}
-			if (type.IsClass && !(v is string) && !(v is Object))
-			{
-				if (v == null)
-				{
-					v = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
-				}
-				Fill(v, go, name + ".");
-			}
+			if (v != null && !(v is string) && !(v is Object)) Fill(v, go, name + ".");
 			return v;
 		}
 
 		private static GameObject Child(GameObject go, string name)
 		{
 			return new GameObject(name, go.transform, null) { m_bAuto = true };
-		}
-
-		internal static GameObject Clone(GameObject src, Transform parent, Dictionary<Object, Object> map)
-		{
-			GameObject go = new GameObject(src.name, parent, parent == null ? ActiveScene() : null);
-			go.m_bActive = src.m_bActive;
-			go.m_bAuto = src.m_bAuto;
-			map[src] = go;
-			map[src.transform] = go.transform;
-			foreach (Component c in src.m_Comps)
-			{
-				if (c is Transform) continue;
-				Component n = (Component)Activator.CreateInstance(c.GetType());
-				n.m_Go = go;
-				go.m_Comps.Add(n);
-				if (n is MonoBehaviour) s_Behaviours.Add((MonoBehaviour)n);
-				map[c] = n;
-			}
-			foreach (Transform t in src.transform.m_Children) Clone(t.m_Go, go.transform, map);
-			foreach (Component c in src.m_Comps)
-			{
-				Component n = (Component)map[c];
-				for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (t != typeof(Transform) || f.FieldType == typeof(Vector3)) f.SetValue(n, Copy(f.GetValue(c), map));
-					}
-				}
-				if (c is Behaviour) ((Behaviour)n).enabled = ((Behaviour)c).enabled;
-			}
-			return go;
-		}
-
-		private static object Copy(object v, Dictionary<Object, Object> map)
-		{
-			Object o = v as Object;
-			Object m;
-			if (o != null && map.TryGetValue(o, out m)) return m;
-			Array a = v as Array;
-			if (a == null) return v;
-			a = (Array)a.Clone();
-			for (int i = 0; i < a.Length; i++) a.SetValue(Copy(a.GetValue(i), map), i);
-			return a;
 		}
 	}
 
@@ -480,10 +372,6 @@ namespace UnityEngine
 		internal volatile bool m_bDone;
 
 		public bool isDone { get { return m_bDone; } }
-	}
-
-	public sealed class Coroutine
-	{
 	}
 
 	public sealed class WaitForSeconds
@@ -540,8 +428,8 @@ namespace UnityEngine
 	{
 	}
 
-	// Assets come from Resources/ beside the program: text files are read; missing art (sprites, prefabs) is a
-	// blank placeholder named after its path
+	// Text files are read from Resources/ beside the program; missing art (sprites, prefabs) is a blank placeholder
+	// named after its path, kept until UnloadUnusedAssets
 	public static class Resources
 	{
 		internal static Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -550,32 +438,25 @@ namespace UnityEngine
 		{
 			if (typeof(T) == typeof(TextAsset))
 			{
-				string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
-				string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*") : new string[0];
-				if (files.Length == 0) return null;
-				Array.Sort(files, StringComparer.Ordinal);
-				return (T)(Object)new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(files[0]) };
+				return (T)(Object)new TextAsset { text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt")) };
 			}
 			Object o;
-			if (!s_Cache.TryGetValue(typeof(T).Name + ":" + path, out o))
+			if (!s_Cache.TryGetValue(path, out o))
 			{
-				if (typeof(T) == typeof(Sprite)) o = new Sprite { name = path };
-				else if (typeof(T) == typeof(GameObject)) o = new GameObject(Path.GetFileName(path), null, null) { m_bAuto = true };
-				else return null;
-				s_Cache[typeof(T).Name + ":" + path] = o;
+				o = typeof(T) == typeof(Sprite) ? new Sprite { name = path } : new GameObject(Path.GetFileName(path), null, null) { m_bAuto = true };
+				s_Cache[path] = o;
 			}
 			return (T)o;
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			T o = Load<T>(path);
-			return o == null ? new T[0] : new T[] { o };
+			return new T[] { Load<T>(path) };
 		}
 
-		public static AsyncOperation UnloadUnusedAssets()
+		public static void UnloadUnusedAssets()
 		{
-			return new AsyncOperation { m_bDone = true };
+			s_Cache.Clear();
 		}
 	}
 }
@@ -584,20 +465,20 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Additive = 1,
+		Additive,
 	}
 
 	// Loads finish one per frame in request order; unloads at the end of the frame
 	public static class SceneManager
 	{
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		public static void LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
-			return Engine.QueueLoad(sceneName);
+			Engine.s_Load.Add(sceneName);
 		}
 
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
+		public static void UnloadSceneAsync(string sceneName)
 		{
-			return Engine.QueueUnload(sceneName);
+			Engine.s_Unload.Add(Engine.s_Scenes.Find(s => s.m_strName == sceneName));
 		}
 	}
 }

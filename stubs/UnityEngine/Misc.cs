@@ -27,8 +27,6 @@ namespace UnityEngine
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-		public override string ToString() { return "(" + x + ", " + y + ")"; }
 	}
 
 	public struct Vector3
@@ -38,8 +36,6 @@ namespace UnityEngine
 		public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Quaternion
@@ -87,12 +83,12 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		Android = 11,
-		LinuxPlayer = 13,
+		OSXEditor,
+		OSXPlayer,
+		WindowsPlayer,
+		WindowsEditor,
+		Android,
+		LinuxPlayer,
 	}
 
 	public static class Application
@@ -142,7 +138,7 @@ namespace UnityEngine
 		// max is exclusive
 		public static int Range(int min, int max)
 		{
-			return min >= max ? min : s_Rand.Next(min, max);
+			return s_Rand.Next(min, max);
 		}
 
 		public static float Range(float min, float max)
@@ -173,10 +169,10 @@ namespace UnityEngine
 
 	public enum EventType
 	{
-		MouseDown = 0,
-		KeyDown = 4,
-		ValidateCommand = 13,
-		ExecuteCommand = 14,
+		MouseDown,
+		KeyDown,
+		ValidateCommand,
+		ExecuteCommand,
 	}
 
 	// IMGUI events: this frame's key presses (one per character) and mouse press, drained by PopEvent
@@ -191,13 +187,7 @@ namespace UnityEngine
 
 		public Event() { }
 
-		public Event(Event other)
-		{
-			type = other.type;
-			rawType = other.rawType;
-			character = other.character;
-			commandName = other.commandName;
-		}
+		public Event(Event other) { Copy(other); }
 
 		public static Event current { get; internal set; }
 
@@ -206,28 +196,26 @@ namespace UnityEngine
 		public static bool PopEvent(Event outEvent)
 		{
 			if (s_Queue.Count == 0) return false;
-			Event e = s_Queue[0];
+			outEvent.Copy(s_Queue[0]);
 			s_Queue.RemoveAt(0);
-			outEvent.type = e.type;
-			outEvent.rawType = e.rawType;
-			outEvent.character = e.character;
-			outEvent.commandName = e.commandName;
 			return true;
+		}
+
+		// No commands are sent, so commandName stays ""
+		private void Copy(Event e)
+		{
+			type = e.type;
+			rawType = e.rawType;
+			character = e.character;
 		}
 	}
 
-	// Printable keys have their ASCII code (lower case letters), as in Unity
+	// Printable keys have their ASCII code (letters lower case), as in Unity
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Exclaim, DoubleQuote, Hash, Dollar, Percent, Ampersand, Quote, LeftParen, RightParen, Asterisk, Plus, Comma,
-		Minus, Period, Slash, Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Colon,
-		Semicolon, Less, Equals, Greater, Question, At,
-		LeftBracket = 91, Backslash, RightBracket, Caret, Underscore, BackQuote,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		LeftCurlyBracket, Pipe, RightCurlyBracket, Tilde,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		PageUp = 280, PageDown, F11 = 292, RightShift = 303, LeftShift,
+		Backspace = 8, Tab = 9, Return = 13, Escape = 27, Alpha0 = 48, Backslash = 92,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, PageUp = 280, PageDown, F11 = 292, RightShift = 303, LeftShift,
 	}
 }
 
@@ -293,22 +281,16 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult
-	{
-		Ok,
-	}
-
 	public static class Analytics
 	{
 		public static List<string> Events = new List<string>();
 
 		// Recorded as "name: key=value, ..."
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			List<string> list = new List<string>();
 			foreach (KeyValuePair<string, object> kv in eventData) list.Add(kv.Key + "=" + kv.Value);
 			Events.Add(customEventName + ": " + string.Join(", ", list));
-			return AnalyticsResult.Ok;
 		}
 	}
 }

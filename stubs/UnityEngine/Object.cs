@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -29,23 +30,18 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		// Deep copy of the object's hierarchy; references inside it point into the copy. Awake runs before it returns.
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		// Prefabs are blank placeholders (Resources): the copy is a new placeholder in the active scene
+		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
 		{
-			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? ((Component)(Object)original).gameObject;
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			GameObject go = Engine.Clone(src, null, map);
-			go.name = src.name + "(Clone)";
+			GameObject go = new GameObject(original.name + "(Clone)", null, Engine.ActiveScene()) { m_bAuto = true };
 			go.transform.localPosition = position;
-			if (go.activeInHierarchy) Engine.AwakeTree(go);
-			return (T)map[original];
+			return go;
 		}
 
 		// Deferred to the end of the frame
-		public static void Destroy(Object obj)
+		public static void Destroy(GameObject obj)
 		{
-			if ((object)obj != null) Engine.s_Destroy.Add(obj);
+			Engine.s_Destroy.Add(obj);
 		}
 	}
 
@@ -113,17 +109,13 @@ namespace UnityEngine
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) Engine.s_Behaviours.Add(b);
 			if (m_bAuto) Engine.Fill(c, this, "");
-			if (b != null && !Engine.s_bBuilding && activeInHierarchy) Engine.Awake(b);
+			if (b != null && Engine.s_Building == null && activeInHierarchy) Engine.Awake(b);
 			return c;
 		}
 
 		internal Component Get(Type type)
 		{
-			foreach (Component c in m_Comps)
-			{
-				if (type.IsInstanceOfType(c)) return c;
-			}
-			return null;
+			return m_Comps.Find(type.IsInstanceOfType);
 		}
 
 		// On an object the stand-in made, a missing component is added (scene content stands in for the art)
@@ -144,43 +136,23 @@ namespace UnityEngine
 		// Self first, depth first, active objects only
 		public T GetComponentInChildren<T>()
 		{
-			T[] a = GetComponentsInChildren<T>(false);
+			T[] a = GetComponentsInChildren<T>();
 			return a.Length > 0 ? a[0] : (T)(object)GetOrAdd(typeof(T));
 		}
 
 		public T[] GetComponents<T>()
 		{
-			return Cast<T>(m_Comps.FindAll(c => c is T));
+			return m_Comps.OfType<T>().ToArray();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		// Self first, depth first, active objects only
+		public T[] GetComponentsInChildren<T>()
 		{
-			return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
-		}
-
-		// Self first, depth first
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> list = new List<Component>();
-			Collect(this, type, includeInactive, list);
+			List<T> list = new List<T>();
+			if (!activeInHierarchy) return list.ToArray();
+			list.AddRange(GetComponents<T>());
+			foreach (Transform t in transform.m_Children.ToArray()) list.AddRange(t.m_Go.GetComponentsInChildren<T>());
 			return list.ToArray();
-		}
-
-		private static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list)
-		{
-			if (!includeInactive && !go.activeInHierarchy) return;
-			list.AddRange(go.m_Comps.FindAll(c => type.IsInstanceOfType(c)));
-			foreach (Transform t in go.transform.m_Children.ToArray())
-			{
-				Collect(t.m_Go, type, includeInactive, list);
-			}
-		}
-
-		private static T[] Cast<T>(IList<Component> list)
-		{
-			T[] a = new T[list.Count];
-			for (int i = 0; i < a.Length; i++) a[i] = (T)(object)list[i];
-			return a;
 		}
 
 		// Active objects of every loaded scene, by exact name
@@ -188,7 +160,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject root in Engine.RootObjects)
 			{
-				foreach (Transform t in root.GetComponentsInChildren<Transform>(false))
+				foreach (Transform t in root.GetComponentsInChildren<Transform>())
 				{
 					if (t.m_Go.name == name) return t.m_Go;
 				}
@@ -219,10 +191,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return m_Go.GetComponent<T>(); }
 
 		public T GetComponentInChildren<T>() { return m_Go.GetComponentInChildren<T>(); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_Go.GetComponentsInChildren<T>(includeInactive); }
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_Go.GetComponentsInChildren(type, includeInactive); }
 	}
 
 	public class Behaviour : Component
@@ -236,9 +204,9 @@ namespace UnityEngine
 		internal bool m_bStarted;
 
 		// Runs the body up to its first yield now; the rest is resumed by the frame loop
-		public Coroutine StartCoroutine(IEnumerator routine)
+		public void StartCoroutine(IEnumerator routine)
 		{
-			return Engine.StartRoutine(this, routine);
+			Engine.StartRoutine(this, routine);
 		}
 	}
 
@@ -264,19 +232,17 @@ namespace UnityEngine
 		// Local values are kept; the object becomes the last child
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			Engine.Scene scene = Engine.SceneOf(m_Go);
-			if (m_Parent != null) m_Parent.m_Children.Remove(this);
-			else if (m_Go.m_Scene != null) m_Go.m_Scene.m_Roots.Remove(m_Go);
+			Detach();
 			m_Parent = p;
 			m_Go.m_Scene = null;
-			if (p != null) p.m_Children.Add(this);
-			else if (scene != null)
-			{
-				m_Go.m_Scene = scene;
-				scene.m_Roots.Add(m_Go);
-			}
-			if (m_Go.activeInHierarchy) Engine.AwakeTree(m_Go);
-			else Engine.KillRoutines();
+			p.m_Children.Add(this);
+			Engine.AwakeTree(m_Go);
+		}
+
+		internal void Detach()
+		{
+			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			else if (m_Go.m_Scene != null) m_Go.m_Scene.m_Roots.Remove(m_Go);
 		}
 
 		public void SetAsLastSibling()

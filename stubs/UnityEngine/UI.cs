@@ -39,42 +39,27 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public class UIBehaviour : MonoBehaviour
-	{
-	}
-
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IUpdateSelectedHandler : IEventSystemHandler
+	public interface IUpdateSelectedHandler
 	{
 		void OnUpdateSelected(BaseEventData eventData);
 	}
 
-	public class AbstractEventData
+	public class BaseEventData
 	{
 		public bool used { get; private set; }
 
 		public void Use() { used = true; }
 	}
 
-	public class BaseEventData : AbstractEventData
-	{
-		public BaseEventData(EventSystem eventSystem) { }
-	}
-
 	// A click: pointerPress is the object clicked, pointerId -1 left, -2 right
 	public class PointerEventData : BaseEventData
 	{
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
 		public GameObject pointerPress { get; set; }
 		public int pointerId { get; set; } = -1;
 	}
 
 	// The last one awoken is current; each frame its selected object gets OnUpdateSelected
-	public class EventSystem : UIBehaviour
+	public class EventSystem : MonoBehaviour
 	{
 		internal GameObject m_Selected;
 
@@ -90,26 +75,22 @@ namespace UnityEngine.EventSystems
 			if (m_Selected == null || !m_Selected.activeInHierarchy) return;
 			foreach (IUpdateSelectedHandler h in m_Selected.GetComponents<IUpdateSelectedHandler>())
 			{
-				if (((Behaviour)h).enabled) h.OnUpdateSelected(new BaseEventData(this));
+				if (((Behaviour)h).enabled) h.OnUpdateSelected(new BaseEventData());
 			}
 		}
 	}
 
 	public enum EventTriggerType
 	{
-		PointerClick = 4,
+		PointerClick,
 	}
 
 	public class EventTrigger : MonoBehaviour
 	{
-		public class TriggerEvent : UnityEvent<BaseEventData>
-		{
-		}
-
 		public class Entry
 		{
-			public EventTriggerType eventID = EventTriggerType.PointerClick;
-			public TriggerEvent callback = new TriggerEvent();
+			public EventTriggerType eventID;
+			public UnityEvent<BaseEventData> callback = new UnityEvent<BaseEventData>();
 		}
 
 		public List<Entry> triggers = new List<Entry>();
@@ -126,7 +107,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-	public class Graphic : UIBehaviour
+	public class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
 	}
@@ -144,7 +125,7 @@ namespace UnityEngine.UI
 		public int fontSize { get; set; } = 14;
 	}
 
-	public class Outline : UIBehaviour
+	public class Outline : MonoBehaviour
 	{
 	}
 
@@ -153,7 +134,7 @@ namespace UnityEngine.UI
 		public Color normalColor;
 	}
 
-	public class Selectable : UIBehaviour
+	public class Selectable : MonoBehaviour
 	{
 		public bool interactable { get; set; } = true;
 		public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
@@ -167,43 +148,33 @@ namespace UnityEngine.UI
 		// Makes it the event system's selected object (it then gets OnUpdateSelected every frame)
 		public virtual void Select()
 		{
-			if (EventSystem.current != null) EventSystem.current.m_Selected = gameObject;
+			EventSystem.current.m_Selected = gameObject;
 		}
 	}
 
 	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+		public UnityEvent onClick { get; } = new UnityEvent();
 	}
 
-	public class ToggleGroup : UIBehaviour
+	public class ToggleGroup : MonoBehaviour
 	{
 		internal List<Toggle> m_Toggles = new List<Toggle>();
 	}
 
 	public class Toggle : Selectable
 	{
-		public class ToggleEvent : UnityEvent<bool>
-		{
-		}
-
 		private bool m_bOn;
 		private ToggleGroup m_Group;
 
-		public ToggleEvent onValueChanged { get; } = new ToggleEvent();
+		public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
 
 		public ToggleGroup group
 		{
-			get { return m_Group; }
 			set
 			{
-				if (m_Group != null) m_Group.m_Toggles.Remove(this);
 				m_Group = value;
-				if (m_Group != null) m_Group.m_Toggles.Add(this);
+				if (value != null) value.m_Toggles.Add(this);
 			}
 		}
 
@@ -243,13 +214,13 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : MonoBehaviour
 	{
 		public float verticalNormalizedPosition { get; set; } = 1f;
 	}
 
-	// A single-line field: while focused (selected) it takes this frame's key events; Return or Escape ends
-	public class InputField : Selectable, IUpdateSelectedHandler
+	// A single-line field: while focused (selected), MyInputField's OnUpdateSelected takes this frame's key events
+	public abstract class InputField : Selectable, IUpdateSelectedHandler
 	{
 		protected enum EditState
 		{
@@ -265,7 +236,6 @@ namespace UnityEngine.UI
 
 		public string text
 		{
-			get { return m_Text; }
 			set
 			{
 				m_Text = value ?? "";
@@ -274,7 +244,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool isFocused { get { return m_bFocused && EventSystem.current != null && EventSystem.current.m_Selected == gameObject; } }
+		public bool isFocused { get { return m_bFocused && EventSystem.current.m_Selected == gameObject; } }
 
 		protected int caretPositionInternal { get; set; }
 
@@ -286,21 +256,7 @@ namespace UnityEngine.UI
 			m_bActivate = true;
 		}
 
-		public virtual void OnUpdateSelected(BaseEventData eventData)
-		{
-			if (!isFocused) return;
-			Event e = new Event();
-			while (Event.PopEvent(e))
-			{
-				if (e.rawType == EventType.KeyDown && KeyPressed(e) == EditState.Finish)
-				{
-					DeactivateInputField();
-					break;
-				}
-			}
-			UpdateLabel();
-			eventData.Use();
-		}
+		public abstract void OnUpdateSelected(BaseEventData eventData);
 
 		// Focus comes the frame after selection, as in Unity
 		protected virtual void LateUpdate()
@@ -312,14 +268,14 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// Return ends the editing; Backspace deletes; a key replaces the selection
 		protected EditState KeyPressed(Event evt)
 		{
 			char c = evt.character;
-			if (c == '\n' || c == '\r' || c == (char)27) return EditState.Finish;
+			if (c == '\n') return EditState.Finish;
 			int from = Math.Min(caretPositionInternal, caretSelectPositionInternal), to = Math.Max(caretPositionInternal, caretSelectPositionInternal);
 			if (c == '\b' && from == to && from > 0) from--;
-			if (c != '\b' && c < ' ') return EditState.Continue;
-			m_Text = m_Text.Substring(0, from) + (c == '\b' ? "" : c.ToString()) + m_Text.Substring(Math.Min(to, m_Text.Length));
+			m_Text = m_Text.Substring(0, from) + (c == '\b' ? "" : c.ToString()) + m_Text.Substring(to);
 			caretPositionInternal = caretSelectPositionInternal = from + (c == '\b' ? 0 : 1);
 			return EditState.Continue;
 		}
@@ -337,7 +293,7 @@ namespace UnityEngine.UI
 
 		protected void UpdateLabel()
 		{
-			if (textComponent != null) textComponent.text = m_Text;
+			textComponent.text = m_Text;
 		}
 	}
 }
