@@ -46,7 +46,7 @@ public class Player
 	public string Send( string line )
 	{
 		float waited = 0;
-		if( line.StartsWith( "!" ) )
+		if( line.Length > 1 && line[0] == '!' && char.IsLetter( line[1] ) )
 		{
 			Call( line.Substring( 1 ).Split( ' ', StringSplitOptions.RemoveEmptyEntries ) );
 		}
@@ -55,12 +55,13 @@ public class Player
 			for( int i = 0; i < line.Length; i++ )
 			{
 				int end = line[i] == '{' ? line.IndexOf( '}', i ) : -1;
-				if( end < 0 )
+				string name = end < 0 ? "" : line.Substring( i + 1, end - i - 1 );
+				string special = SPECIAL.FirstOrDefault( x => x.Split( ':' )[0] == name );
+				if( special == null && name != "RightClick" && !name.StartsWith( "wait " ) )
 				{
 					Key( line[i] );
 					continue;
 				}
-				string name = line.Substring( i + 1, end - i - 1 );
 				i = end;
 				if( name.StartsWith( "wait " ) )
 				{
@@ -73,7 +74,7 @@ public class Player
 				}
 				else
 				{
-					string[] s = SPECIAL.First( x => x.Split( ':' )[0] == name ).Split( ':' );
+					string[] s = special.Split( ':' );
 					Press( s.Length > 2 ? s[2] : "", -1, s[1].Split( ',' ).Select( Enum.Parse<KeyCode> ).ToArray() );
 				}
 			}
@@ -136,6 +137,7 @@ public class Player
 	// A left click on the object: its button, toggle, input field (focus) or event trigger.
 	static void Click( GameObject obj )
 	{
+		if( !obj.activeInHierarchy ) return;
 		foreach( Component c in obj.GetComponents<Component>() )
 		{
 			if( c is Selectable && !((Selectable)c).interactable ) return;

@@ -30,8 +30,8 @@ public static class Scenes
 		{ "Middle2", s => Keyboard( Play<PageMiddle>( s ) ) },
 		{ "Topic2", s => Topic2( s, 5 ) },
 		{ "Topic3", s => Topic2( s, 6 ) },
-		{ "Topic4", s => Page<PageTopic3>( s, "", "Return", "Escape", 2, true ).m_Image = new Image[1] },
-		{ "HighMenu", s => { PageHighMenu p = Page<PageHighMenu>( s, "", "1,2,3,4,5,6" ); Toggles( p, "m_Tab", "g100000", p.OnTabChanged ); } },
+		{ "Topic4", s => Topic4( s ) },
+		{ "HighMenu", s => { PageHighMenu p = Page<PageHighMenu>( s, "", "1,2,3,4,5,6" ); Buttons( p, p.m_ButtonText ); Toggles( p, "m_Tab", "g100000", p.OnTabChanged ); } },
 		{ "High", s => High( Play<PageHigh>( s ) ) },
 		{ "High2", s => High( Play<PageHigh>( s ) ) },
 		{ "Speed", s => Keyboard( Play<PageSpeed>( s ) ) },
@@ -49,7 +49,7 @@ public static class Scenes
 		{ "Popup", s => CatPopup( s ) },
 		{ "Popup2", s => Page<PagePopup>( s ) },
 		{ "Popup3", s => Page<PagePopup>( s, "", "Return" ) },
-		{ "Popup4", s => Page<PagePopup>( s, "", "Return" ).m_gRome = new GameObject[3] },
+		{ "Popup4", s => { PagePopup p = Page<PagePopup>( s, "", "Return" ); p.m_gRome = new GameObject[3]; p.m_bShortcut = false; } },
 	};
 
 	// The typing pages' effects: hit, miss, and the warning that shows until stopped.
@@ -111,7 +111,7 @@ public static class Scenes
 
 	// Toggles in field `field` (an array, or one Toggle) wired to their handler (argument: the index);
 	// states '1'/'0', a leading 'g' puts them in one ToggleGroup.
-	static void Toggles( PageAbstract page, string field, string states, Action<int> handler )
+	static void Toggles( PageAbstract page, string field, string states, Action<int> handler, GameObject parent = null )
 	{
 		ToggleGroup group = states[0] == 'g' ? Child<ToggleGroup>( page, field + "Group" ) : null;
 		states = states.TrimStart( 'g' );
@@ -119,7 +119,7 @@ public static class Scenes
 		for( int i = 0; i < toggles.Length; i++ )
 		{
 			int n = i;
-			toggles[i] = Child<Toggle>( page, field + "[" + i + "]" );
+			toggles[i] = Child<Toggle>( parent == null ? page : parent.transform, field + "[" + i + "]" );
 			toggles[i].isOn = states[i] == '1';
 			toggles[i].group = group;
 			toggles[i].onValueChanged.AddListener( b => handler( n ) );
@@ -201,16 +201,28 @@ public static class Scenes
 	static void Course( string s, string scenes, string keys )
 	{
 		PageCourse p = Page<PageCourse>( s, scenes, keys );
-		p.m_ButtonText = new Text[3];
-		for( int i = 0; i < 3; i++ )
-		{
-			// a button: its background image and its label (with an outline)
-			(p.m_Button[i] = Child<Button>( p, "m_Button[" + i + "]" )).gameObject.AddComponent<Image>();
-			(p.m_ButtonText[i] = Child<Text>( p.m_Button[i], "m_ButtonText[" + i + "]" )).gameObject.AddComponent<Outline>();
-		}
+		Buttons( p, p.m_ButtonText = new Text[3] );
 		p.m_rtButton = new RectTransform[4];
 		Toggles( p, "m_Check", "00", n => { if( n == 0 ) p.OnCheckChanged(); else p.OnCheckChanged2(); } );
 		Toggles( p, "m_Simple", "1", n => p.OnSimpleItemChanged() );
+	}
+
+	// Buttons with their background image and, inside, their outlined label.
+	static void Buttons( PageAbstract p, Text[] labels )
+	{
+		for( int i = 0; i < labels.Length; i++ )
+		{
+			(p.m_Button[i] = Child<Button>( p, "m_Button[" + i + "]" )).gameObject.AddComponent<Image>();
+			(labels[i] = Child<Text>( p.m_Button[i], "m_ButtonText[" + i + "]" )).gameObject.AddComponent<Outline>();
+		}
+	}
+
+	static void Topic4( string s )
+	{
+		PageTopic3 p = Page<PageTopic3>( s, "", "Return", "Escape", 2, true );
+		p.m_Image = new Image[1];
+		// the stage results show in m_Result
+		Under<Text>( p, (p.m_Result = Child<Image>( p, "m_Result" )).gameObject, "m_ResultText" );
 	}
 
 	static void Low( string s )
@@ -280,8 +292,10 @@ public static class Scenes
 	static void Custom( string s )
 	{
 		PageCustom p = Page<PageCustom>( s );
-		Toggles( p, "m_Toggle", "g10", p.OnToggleChanged );
-		Toggles( p, "m_Toggle2", "g10", p.OnToggleChanged2 );
+		// the order options (m_Low) hold the rows of the home-row choice and of the item mode
+		p.m_Low = Obj( p, "m_Low" );
+		Toggles( p, "m_Toggle", "g10", p.OnToggleChanged, p.m_gItem[0] = Obj( p.m_Low.transform, "m_gItem[0]" ) );
+		Toggles( p, "m_Toggle2", "g10", p.OnToggleChanged2, p.m_gItem[3] = Obj( p.m_Low.transform, "m_gItem[3]" ) );
 		Action[] checks = { p.OnCheckChanged, p.OnCheckChanged2, p.OnCheckChanged3, p.OnCheckChanged4, p.OnCheckChanged5 };
 		Toggles( p, "m_Check", "11111", n => checks[n]() );
 	}

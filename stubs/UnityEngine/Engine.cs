@@ -121,6 +121,7 @@ namespace UnityEngine
 			{
 				if (b.m_bStarted && Live(b)) Send(b, "LateUpdate", null);
 			}
+			Screen.Apply();
 
 			foreach (Scene u in s_Unload.ToArray())
 			{

@@ -68,16 +68,23 @@ namespace UnityEngine
 	public static class Screen
 	{
 		private static Resolution s_Res;
+		private static bool s_bFull;
 
 		public static bool fullScreen { get; private set; }
 
 		// Headless there is no desktop: the window's size stands for it
 		public static Resolution currentResolution { get { return s_Res; } }
 
+		// As in Unity, the mode changes when the frame ends (Engine.Frame calls Apply)
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			s_Res = new Resolution { width = width, height = height };
-			fullScreen = fullscreen;
+			s_bFull = fullscreen;
+		}
+
+		internal static void Apply()
+		{
+			fullScreen = s_bFull;
 		}
 	}
 
