@@ -132,7 +132,7 @@ public class PageHigh : PageAbstract {
         // The text is redrawn only after more than 0.5 s has passed, unless forced. Speed stays 0
         // before 0.1 s so there is no divide by zero. For example, 90 characters in 45 s gives
         // 120/min.
-        if((m_nTime10 - m_nPrevTime10 > 5) || !bNormal) {
+        if((m_nTime10 - m_nPrevTime10 > 5) || m_nTime10 < m_nPrevTime10 || !bNormal) {
             int nTime = m_nTime10 / 10;
 
             int nSpeed = 0;
