@@ -129,7 +129,7 @@ public class PageHigh : PageAbstract {
     private void ShowTime(bool bNormal) {
         //! 経過時間表示
         m_nTime10 = (int)(bs.GetTime()*10);
-        // The text is redrawn only after more than 0.5 s has passed, unless forced. Speed stays 0
+        // The text is redrawn only after more than 0.5 s has passed or a new run began, unless forced. Speed stays 0
         // before 0.1 s so there is no divide by zero. For example, 90 characters in 45 s gives
         // 120/min.
         if((m_nTime10 - m_nPrevTime10 > 5) || m_nTime10 < m_nPrevTime10 || !bNormal) {
