@@ -17,10 +17,12 @@ public abstract class Game : IDisposable
 	protected string m_strScreen;
 	protected StringBuilder m_Log = new StringBuilder();
 	protected ScoreServer m_Server;
+	readonly StringWriter m_Error = new StringWriter();	// what the engine reports: a script's exception fails the test
 
 	protected Game()
 	{
 		Directory.CreateDirectory(m_strDir);
+		Console.SetError(m_Error);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_strDir);
 		Environment.SetEnvironmentVariable("GAME_WEB_HOSTS", null);
 	}
@@ -29,6 +31,7 @@ public abstract class Game : IDisposable
 	{
 		if (m_Server != null) m_Server.Stop();
 		Directory.Delete(m_strDir, true);
+		Assert.DoesNotContain("Exception", m_Error.ToString());
 	}
 
 	// Changes the saved record before a start, as a returning user's would be.
