@@ -348,11 +348,17 @@ public class TypeRome : My.Type
 			part.SetNow(i);
 			sb.Append(part.NowChar());
 		}
-		part.SetNow(sb.Length);
-		// TypePart's own backspace handling does it once a sentinel stands at the end
-		part.SetBSTime(new TypePart());
-		part.InitString(sb.ToString() + "\0");
-		part.Reaction();
+		// ンを n で終えたまとまりは、次の子音の分だけ位置が１つ先にある
+		int nBack = part.IsAutoNStep() ? 2 : 1;
+		part.SetNow(sb.Length + nBack - 1);
+		// TypePart's own backspace handling does it once sentinels stand at the end
+		part.InitString(sb.ToString() + "\0\0");
+		for (int i = 0; i < nBack; i++)
+		{
+			part.SetBSTime(new TypePart());
+			part.Reaction();
+		}
+		m_nBsCount -= nBack - 1;
 		part.InitString(sb.ToString());
 		SetInputPos();
 		DrawLine();

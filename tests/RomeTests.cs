@@ -14,6 +14,7 @@ public class RomeTests : Game
 	[InlineData("かんい", "kaxni", 0)]
 	[InlineData("かんい", "kanii", 1)]
 	[InlineData("あいうえんか", "aiuenka", 0)]
+	[InlineData("あいうえんか", "aiuenk{BS}{BS}xnka", 0)]
 	[InlineData("ちゃいろ", "tyairo", 0)]
 	[InlineData("ねこ", ",b", 0, true)]
 	[InlineData("がっこう", "t@Zb4", 0, true)]
