@@ -141,6 +141,11 @@ public class CourseTests : Game
 		Boot();
 		Send("L", "J", "A");
 		Assert.StartsWith(speed + "文字／分", Text("m_RecordText[0]").Trim());
+		Send("{Esc}", "{Esc}", "F", "1", "!OnCustom", "!toggle m_Check[4]", "{Esc}");
+		Assert.Equal("Touch > Course > HighMenu > High2", Stack);
+		Type();
+		Assert.Equal("Touch > Course > HighMenu > High2 > Topic3", Stack);
+		Assert.Equal("正確さ 100％", Text("m_ResultText[2]"));
 	}
 
 	[Fact]
