@@ -458,7 +458,6 @@ public class Touch : MonoBehaviour
 		}
 	}
 
-	// このフレームに打たれた文字が c か
 	// 画面のキーボードで押されたキー（そのフレームの間）
 	public void TouchKey(Keyboard keyboard, int n)
 	{
@@ -736,7 +735,7 @@ public class Touch : MonoBehaviour
 		foreach (string s in LoadLines("rome"))
 		{
 			string[] str = s.Split(' ');
-			m_strRomeTbl[int.Parse(str[0])] = new List<string>(str).GetRange(1, str.Length - 1).ToArray();
+			m_strRomeTbl[int.Parse(str[0])] = str.Skip(1).ToArray();
 		}
 		foreach (string s in LoadLines("kana"))
 		{
