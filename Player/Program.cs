@@ -1,6 +1,6 @@
 using System;
 
-/// <summary>Reads input lines from standard input and writes the screen after each one.</summary>
+/// <summary>Reads input lines from standard input and writes the screen after each one; the application quits when the input ends.</summary>
 public static class Program
 {
 	public static void Main()
@@ -20,5 +20,6 @@ public static class Program
 				Console.Write( "?? " + e.GetBaseException().Message + "\n" );
 			}
 		}
+		UnityEngine.Engine.Quit();
 	}
 }

@@ -308,6 +308,12 @@ public class Touch : MonoBehaviour
 		return FileController.Save(Application.persistentDataPath, GetUser());
 	}
 
+	// 終了時に保存（起動回数や猫の絵柄など、その場で保存しない変更）
+	void OnApplicationQuit()
+	{
+		SaveUser();
+	}
+
 	// セーブ先の確認（なければ作る、書けなければ知らせる）
 	public void CheckPath()
 	{

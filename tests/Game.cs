@@ -55,9 +55,10 @@ public abstract class Game : IDisposable
 		Environment.SetEnvironmentVariable("GAME_WEB_HOSTS", "scores.example=127.0.0.1:" + port + ";version-host.example=127.0.0.1:" + port);
 	}
 
-	// A new start on the same save folder.
+	// A new start on the same save folder, after the last one quit.
 	protected string Boot()
 	{
+		if (m_Player != null) UnityEngine.Engine.Quit();
 		m_Player = new Player();
 		m_Log.Clear();
 		return Print(m_Player.Screen());

@@ -52,6 +52,17 @@ public class StartTests : Game
 	}
 
 	[Fact]
+	public void WhatNothingSavesAtOnceIsSavedWhenTheGameQuits()
+	{
+		Menu();
+		Send("!toggle m_Toggle[1]");
+		Boot();
+		Boot();
+		Assert.Contains("起動=3,", m_strScreen);
+		Assert.Equal(1, Player.Touch.GetUser().m_nCat);
+	}
+
+	[Fact]
 	public void Job20_F11TogglesFullScreenOnAnyPage()
 	{
 		Menu();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the player loop (Engine, the host's hooks), scenes, coroutines, time, input and
-// resources. Message methods (Awake, Start, Update, LateUpdate, SendMessage) are found by reflection.
+// resources. Message methods (Awake, Start, Update, LateUpdate, OnApplicationQuit, SendMessage) are found by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,6 +136,15 @@ namespace UnityEngine
 			}
 			s_Destroy.Clear();
 			KillRoutines();
+		}
+
+		// The application ends: OnApplicationQuit to every live script
+		public static void Quit()
+		{
+			foreach (MonoBehaviour b in Behaviours())
+			{
+				if (b.m_bAwake && Live(b)) Send(b, "OnApplicationQuit", null);
+			}
 		}
 
 		// Builds the scene through the host's table, fills what the table left empty, then Awake
