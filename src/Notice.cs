@@ -137,6 +137,8 @@ using UnityEngine.SceneManagement;
 
 		private void Show()
 		{
+			// A hide fade still running would end by closing the new banner.
+			iTween.Stop( gameObject );
 			iTween.ValueTo( gameObject,
 							iTween.Hash( "from",		0.0f,
 										 "to",			1.0f,

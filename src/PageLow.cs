@@ -238,9 +238,9 @@ public class PageLow : PageAbstract
 
 		if(nPer < nCheckPer) {
 			str[1] = "<color=red>" + nPer.ToString() + "％</color>";
-			// The warning effect and body tint are switched only on a change of state, so the
-			// effect is not restarted every refresh. The effect runs only while the main gauge is
-			// visible.
+			// The warning effect is switched only on a change of state, so it is not restarted
+			// every refresh. It runs only while the main gauge is visible, so the body tint is
+			// cleared below whether or not it ran.
 			if(!m_Effect.IsRun()) {
 				if(m_Gage.activeInHierarchy)
 					m_Effect.Run();
@@ -250,10 +250,9 @@ public class PageLow : PageAbstract
 		}
 		else {
 			str[1] = nPer.ToString() + "％";
-			if(m_Effect.IsRun()) {
+			if(m_Effect.IsRun())
 				m_Effect.Stop();
-				m_Body.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-			}
+			m_Body.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			m_Fill.color = new Color(0.6509804f, 0.7921569f, 0.9411765f, 0.5f);
 		}
 		m_Slider.value = (float)nPer / 100.0f;

@@ -125,7 +125,7 @@ public class PageRegist2 : PageAbstract
         float time = Time.time;
 
         //通信
-        UnityWebRequest request = UnityWebRequest.Get( strURL );
+        using UnityWebRequest request = UnityWebRequest.Get( strURL );
         yield return request.Send();
 
         while ( Time.time - time < 1f )

@@ -196,7 +196,7 @@ public class PageTouch : PageAbstract
 	/// </summary>
 	IEnumerator CheckVersion()
 	{
-		UnityWebRequest request = UnityWebRequest.Get("http://version-host.example/info/version.txt");
+		using UnityWebRequest request = UnityWebRequest.Get("http://version-host.example/info/version.txt");
 		yield return request.Send();
 		if (request.responseCode == 200)
 		{

@@ -154,9 +154,9 @@ public class RECT
 	//-----------------------------------
 	public bool IsRECTEmpty()
 	{
-		// Empty only when both width and height are zero; zero width with nonzero height does not
-		// count.
-		if (Width() == 0 && Height() == 0)
+		// Empty when either width or height is zero or negative, as the rectangle then holds no
+		// point.
+		if (Width() <= 0 || Height() <= 0)
 		{
 			return true;
 		}

@@ -176,7 +176,7 @@ public class TypeWord : My.Type
 		// (60 + 7 + 1 = 68), but an 8-letter one is skipped. The 68 cap keeps m_nNow / 20 at 3 or
 		// less in RefreshInput.
 		for ( int i = 0; i < 50; i++ ) {
-			int nWord = Random.Range( 0, m_strWord.Length - 1 );
+			int nWord = Random.Range( 0, m_strWord.Length );
 			if ( nLeng + m_WordInfo[nWord].nLength + 1 >68 ) {
 				continue;
 			}
@@ -1332,10 +1332,10 @@ public class TypeWords : My.Type
 		m_nAccess = 0;
 
 		string[] aryLine;
-		aryLine = m_strHighText.Split('\n');
+		aryLine = m_strHighText.Split( new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries );
 
 		// The first line of the high text is skipped, and the remaining lines (at most 5) are the
-		// ones typed.
+		// ones typed; blank lines are dropped, since an empty line would make a random one.
 		m_nLineNum = aryLine.Length - 1;
 		for ( int i = 0; i < m_nLineNum; i++ ) {
 			m_nBSLine[i] = 0;

@@ -275,6 +275,7 @@ public class TypePart : My.Type
 				GetRomeArea();
 				m_nPart = m_sbArea.Length - 1;
 			}
+			m_nCheck[m_nNow] = 0;
 			m_strInputTbl[m_nNow] = string.Empty;
 			RefreshInput();
 			return 2;	// ONE MORE

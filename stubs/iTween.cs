@@ -1,6 +1,7 @@
 // Stand-in for iTween: ValueTo moves a float linearly from "from" to "to" over "time" seconds, sending "onupdate"
 // with each value and then "oncomplete" to "oncompletetarget" by name (GameObject.SendMessage). Driven by
-// Engine.Tick; like iTween's component it waits while its GameObject is inactive and dies with it.
+// Engine.Tick; like iTween's component it waits while its GameObject is inactive and dies with it. Stop drops the
+// target's tweens.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +34,11 @@ public class iTween
 	public static void ValueTo(GameObject target, Hashtable args)
 	{
 		s_Tween.Add(new iTween { m_Target = target, m_Args = args });
+	}
+
+	public static void Stop(GameObject target)
+	{
+		s_Tween.RemoveAll(t => t.m_Target == target);
 	}
 
 	private static void Update()

@@ -72,6 +72,18 @@ public class MenuTests : Game
 	}
 
 	[Fact]
+	public void ANoticeSetWhileTheLastOneFadesOutStaysItsTime()
+	{
+		Menu();
+		Send("J", "F", "1", "{Enter}");
+		Assert.Contains("notice m_Panel2/m_Text2[0]: 設定変更ボタンで", m_strScreen);
+		// the Middle2 notice comes in the last second of the Low one, while it fades out
+		Send("{RightClick}", "K", "1", "{wait 1}", "{Enter}", "{wait 2}");
+		Assert.Equal("Touch > Course > Lesson > Topic > Middle2", Stack);
+		Assert.Contains("notice m_Panel2/m_Text2[0]: 設定変更ボタンで<color=#ff3232>漢字の読み", m_strScreen);
+	}
+
+	[Fact]
 	public void Job17_RomajiTableSpellingIsUsedAndCanBeReset()
 	{
 		Menu();

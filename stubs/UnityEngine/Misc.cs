@@ -235,7 +235,7 @@ namespace UnityEngine.Networking
 
 	// Real HTTP in the background; GAME_WEB_HOSTS ("host=addr:port;...") maps the code's host names to local
 	// addresses, an unmapped host fails like no network
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		private static HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		private string m_strUrl;
@@ -282,6 +282,12 @@ namespace UnityEngine.Networking
 				op.m_bDone = true;
 			});
 			return op;
+		}
+
+		// Releases the download handler, as the engine frees its native one
+		public void Dispose()
+		{
+			downloadHandler = null;
 		}
 	}
 }
