@@ -1,13 +1,13 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 4-10 and 15: tutorial, beginner, intermediate and advanced courses, practice options.
+// Tutorial, beginner, intermediate and advanced courses, practice options.
 public class CourseTests : Game
 {
 	const string TOPIC = "Touch > Course > Lesson > Topic";
 
 	[Fact]
-	public void Job04_TutorialPracticePartEndsWithAnAchievement()
+	public void TutorialPracticePartEndsWithAnAchievement()
 	{
 		Menu();
 		Send("F", "J");
@@ -21,7 +21,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job05_BeginnerBasicPassesAfterThreeClearsAndUnlocksTheNextLesson()
+	public void BeginnerBasicPassesAfterThreeClearsAndUnlocksTheNextLesson()
 	{
 		Menu();
 		Send("J", "F", "2");
@@ -47,7 +47,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job06_BeginnerWordsShowTheTranslation()
+	public void BeginnerWordsShowTheTranslation()
 	{
 		Menu();
 		Send("J", "K", "1", "{Enter}");
@@ -60,7 +60,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job07_BeginnerJapaneseShowsTheWeakKey()
+	public void BeginnerJapaneseShowsTheWeakKey()
 	{
 		Menu();
 		Send("J", "J", "1", "{Enter}");
@@ -74,7 +74,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job08_IntermediateEnglishClearsThenTimesOut()
+	public void IntermediateEnglishClearsThenTimesOut()
 	{
 		Menu();
 		Send("K", "J", "1", "{Enter}");
@@ -105,7 +105,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job09_IntermediateJapaneseRecordsTheBestSpeed()
+	public void IntermediateJapaneseRecordsTheBestSpeed()
 	{
 		Saved(u => u.m_nConfig[4][0] = 1);
 		Menu();
@@ -126,7 +126,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job10_AdvancedPassageResultAndRecord()
+	public void AdvancedPassageResultAndRecord()
 	{
 		Menu();
 		Send("L", "J", "1");
@@ -149,7 +149,7 @@ public class CourseTests : Game
 	}
 
 	[Fact]
-	public void Job15_PracticeOptionsShowTheInputPartAndStopTheClock()
+	public void PracticeOptionsShowTheInputPartAndStopTheClock()
 	{
 		Menu();
 		Send("K", "F", "1", "{Enter}");

@@ -2,11 +2,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 13, 14, 16-19: cat touch, settings, shortcut menu, romaji table, achievements, help.
+// Cat touch, settings, shortcut menu, romaji table, achievements, help.
 public class MenuTests : Game
 {
 	[Fact]
-	public void Job13_CatTouchCountsTouchesAndReachesAnAchievement()
+	public void CatTouchCountsTouchesAndReachesAnAchievement()
 	{
 		Saved(u => u.m_nRewardLV[5] = 1);
 		Menu();
@@ -32,7 +32,7 @@ public class MenuTests : Game
 	}
 
 	[Fact]
-	public void Job14_SettingsAndMenuTogglesAreKept()
+	public void SettingsAndMenuTogglesAreKept()
 	{
 		Saved(u => u.m_nRewardLV[4] = 1);
 		Menu();
@@ -53,7 +53,7 @@ public class MenuTests : Game
 	}
 
 	[Fact]
-	public void Job16_ShortcutMenuOpensACourseAndResumesTheLastLesson()
+	public void ShortcutMenuOpensACourseAndResumesTheLastLesson()
 	{
 		Menu();
 		Send("{RightClick}");
@@ -84,7 +84,7 @@ public class MenuTests : Game
 	}
 
 	[Fact]
-	public void Job17_RomajiTableSpellingIsUsedAndCanBeReset()
+	public void RomajiTableSpellingIsUsedAndCanBeReset()
 	{
 		Menu();
 		Send("S", "R");
@@ -102,7 +102,7 @@ public class MenuTests : Game
 	}
 
 	[Fact]
-	public void Job18_TenLessonPassesUnlockTheSpeedTest()
+	public void TenLessonPassesUnlockTheSpeedTest()
 	{
 		Menu();
 		Send("T");
@@ -119,7 +119,7 @@ public class MenuTests : Game
 	}
 
 	[Fact]
-	public void Job19_HelpLinksTheHomePageAndExplainsRomaji()
+	public void HelpLinksTheHomePageAndExplainsRomaji()
 	{
 		Menu();
 		Send("!OnHelp");

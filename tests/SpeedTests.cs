@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// Jobs 11-12: speed test, local ranking, score server and version notice.
+// Speed test, local ranking, score server and version notice.
 public class SpeedTests : Game
 {
 	static void Record(User u, int i, int score)
@@ -35,7 +35,7 @@ public class SpeedTests : Game
 	}
 
 	[Fact]
-	public void Job11_SpeedTestThreeStagesScoreAndLocalRanking()
+	public void SpeedTestThreeStagesScoreAndLocalRanking()
 	{
 		Saved(u =>
 		{
@@ -69,7 +69,7 @@ public class SpeedTests : Game
 	}
 
 	[Fact]
-	public void Job12_RegistrationOnTheScoreServerAndVersionNotice()
+	public void RegistrationOnTheScoreServerAndVersionNotice()
 	{
 		Serve("110");
 		Saved(u =>

@@ -4,11 +4,11 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-3 and 20: start, first launch, the save file, full screen.
+// Start, first launch, the save file, full screen.
 public class StartTests : Game
 {
 	[Fact]
-	public void Job01_StartShowsTheMainMenuWithTipsMusicAndAnalytics()
+	public void StartShowsTheMainMenuWithTipsMusicAndAnalytics()
 	{
 		Saved(u => u.m_nRun = 4);
 		Boot();
@@ -20,7 +20,7 @@ public class StartTests : Game
 	}
 
 	[Fact]
-	public void Job02_FirstLaunchSetupWithAdvancedDefaults()
+	public void FirstLaunchSetupWithAdvancedDefaults()
 	{
 		Boot();
 		Assert.Equal("Touch > First", Stack);
@@ -38,7 +38,7 @@ public class StartTests : Game
 	}
 
 	[Fact]
-	public void Job03_ASecondStartSeesTheFirstOnesResults()
+	public void ASecondStartSeesTheFirstOnesResults()
 	{
 		Menu();
 		Send("F", "F");
@@ -63,7 +63,7 @@ public class StartTests : Game
 	}
 
 	[Fact]
-	public void Job20_F11TogglesFullScreenOnAnyPage()
+	public void F11TogglesFullScreenOnAnyPage()
 	{
 		Menu();
 		Send("{F11}");
