@@ -248,10 +248,10 @@ public class TypePart : My.Type
 		// A touch key takes priority over backspace.
 		if (Input.GetKey(KeyCode.Backspace) && !keydown)
 		{
-			if (m_bBsValid == false) return 0;
+			if (m_bBsValid == false) return IDLE;
 			if (Time.time - s_fBsPushTime < 0.5f || Time.time - s_fBsTime < 0.04f)
 			{
-				return 0;
+				return IDLE;
 			}
 			if (Input.GetKeyDown(KeyCode.Backspace))
 			{
@@ -263,7 +263,7 @@ public class TypePart : My.Type
 			if (m_nNow == 0)
 			{
 				// Nothing is removed. The caller gets 1 to step back itself.
-				return 1;
+				return BACK;
 			}
 			m_nNow--;
 			m_nPart--;
@@ -278,7 +278,7 @@ public class TypePart : My.Type
 			m_nCheck[m_nNow] = 0;
 			m_strInputTbl[m_nNow] = string.Empty;
 			RefreshInput();
-			return 2;	// ONE MORE
+			return NORMAL;	// ONE MORE
 		}
 
 		// 文字取得
@@ -293,13 +293,13 @@ public class TypePart : My.Type
 			{
 				if (Input.inputString.Length == 0)
 				{
-					return 0;
+					return IDLE;
 				}
 				c = Input.inputString[0];
 				c = char.ToLower(c);
 				if (C.IsPrint(c) == false)
 				{
-					return 0;
+					return IDLE;
 				}
 			}
 			else
@@ -308,7 +308,7 @@ public class TypePart : My.Type
 				{
 					if (Input.inputString.Length == 0)
 					{
-						return 0;
+						return IDLE;
 					}
 					c = Input.inputString[0];
 					c = char.ToLower(c);
@@ -317,7 +317,7 @@ public class TypePart : My.Type
 					c = GetKanaChar(c, m_strText[m_nNow]);
 					if (c == 0x00)
 					{
-						return 0;
+						return IDLE;
 					}
 				}
 				else
@@ -394,7 +394,7 @@ public class TypePart : My.Type
 		RefreshInput();
 		if (m_bBsValid == false && hit == false)
 		{
-			return 0;
+			return IDLE;
 		}
 
 		// ROMEKANA
