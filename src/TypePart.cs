@@ -37,7 +37,7 @@ public class TypePart : My.Type
 		// Per-char marks: 0 untyped, 1 correct, 2 missed. Texts must fit in 128 chars.
 		for (int i = 0; i < 128; i++)
 		{
-			m_nCheck[i] = 0;
+			m_nCheck[i] = YET;
 		}
 		m_nAccess = 0;
 		m_nArea = 0;
@@ -173,7 +173,7 @@ public class TypePart : My.Type
 			// retyped correctly no longer counts.
 			for (int i = 0; i < m_strText.Length; i++)
 			{
-				if (m_nCheck[i] == 2)
+				if (m_nCheck[i] == MISS)
 				{
 					miss++;
 				}
@@ -191,7 +191,7 @@ public class TypePart : My.Type
 		InitString(str);
 		for (int i = 0; i < 128; i++)
 		{
-			m_nCheck[i] = 0;
+			m_nCheck[i] = YET;
 		}
 		m_nArea = 0;
 		m_nPart = 0;
@@ -275,7 +275,7 @@ public class TypePart : My.Type
 				GetRomeArea();
 				m_nPart = m_sbArea.Length - 1;
 			}
-			m_nCheck[m_nNow] = 0;
+			m_nCheck[m_nNow] = YET;
 			m_strInputTbl[m_nNow] = string.Empty;
 			RefreshInput();
 			return NORMAL;	// ONE MORE
@@ -342,7 +342,7 @@ public class TypePart : My.Type
 		if (c == m_strText[m_nNow])
 		{
 			hit = true;
-			m_nCheck[m_nNow] = 1;
+			m_nCheck[m_nNow] = OK;
 			if (m_Mode == MODE.MODE2 && !m_Touch.IsSpeedTest())
 			{
 				m_Touch.PlaySE(1);
@@ -358,7 +358,7 @@ public class TypePart : My.Type
 			GetRomeArea();
 			if (m_bAutoNStep == false)
 			{
-				m_nCheck[m_nNow] = 1;
+				m_nCheck[m_nNow] = OK;
 				if (m_Mode == MODE.MODE2 && !m_Touch.IsSpeedTest())
 				{
 					m_Touch.PlaySE(1);
@@ -373,7 +373,7 @@ public class TypePart : My.Type
 		}
 		else
 		{
-			m_nCheck[m_nNow] = 2;
+			m_nCheck[m_nNow] = MISS;
 			if (m_bBsValid == false)
 			{
 				m_nMiss++;
@@ -422,17 +422,17 @@ public class TypePart : My.Type
 		m_sbInput.Length = 0;
 		if (m_Mode == MODE.MODE1)
 		{
-			int old_check = 0;
+			int old_check = YET;
 			for (int i = 0; i < m_nNow; i++)
 			{
 				// １つ前の色替え
 				if (old_check != m_nCheck[i])
 				{
-					if (old_check != 0)
+					if (old_check != YET)
 					{
 						m_sbInput.Append("</color>");
 					}
-					if (m_nCheck[i] == 1)
+					if (m_nCheck[i] == OK)
 					{
 						if (m_bSpeed == false)
 						{
@@ -443,7 +443,7 @@ public class TypePart : My.Type
 							m_sbInput.Append("<color=blue>");
 						}
 					}
-					if (m_nCheck[i] == 2)
+					if (m_nCheck[i] == MISS)
 					{
 						m_sbInput.Append("<color=red>");
 					}
@@ -452,7 +452,7 @@ public class TypePart : My.Type
 				}
 				m_sbInput.Append(m_strText[i]);
 			}
-			if (old_check != 0)
+			if (old_check != YET)
 			{
 				m_sbInput.Append("</color>");
 			}
@@ -479,7 +479,7 @@ public class TypePart : My.Type
 			{
 				if (m_nNow < m_strText.Length)
 				{
-					if (m_nCheck[m_nNow] == 0)
+					if (m_nCheck[m_nNow] == YET)
 					{
 						m_sbInput.Append(m_strText[m_nNow]);
 					}
@@ -560,7 +560,7 @@ public class TypePart : My.Type
 		{
 			for (int i = 0; i < m_nNow; i++)
 			{
-				if (m_nCheck[i] == 2)
+				if (m_nCheck[i] == MISS)
 				{
 					return false;
 				}
