@@ -38,7 +38,7 @@ public class TypeWord : My.Type
 		}
 
 		for ( int i = 0; i < 128; i++ ) {
-			m_nCheck[i] = 1;
+			m_nCheck[i] = OK;
 		}
 	}
 
@@ -140,7 +140,7 @@ public class TypeWord : My.Type
 		InitString( str );
 
 		for ( int i = 0; i < 128; i++ ) {
-			m_nCheck[i] = 1;
+			m_nCheck[i] = OK;
 		}
 
 		for ( int i = 0; i < 9; i++ ) {
@@ -237,7 +237,7 @@ public class TypeWord : My.Type
 		int nMiss = 0;
 		if ( m_bBsValid ) {
 			for ( int i = 0, num = m_strText.Length; i != num; i++ ) {
-				if ( m_nCheck[i] == 2 ) {
+				if ( m_nCheck[i] == MISS ) {
 					nMiss++;
 				}
 			}
@@ -380,10 +380,10 @@ public class TypeWord : My.Type
 		// 正解
 		if ( c == m_strText[m_nNow] ) {
 			m_strInputTbl[m_nNow] = c.ToString();
-			m_nCheck[m_nNow] = 1;
+			m_nCheck[m_nNow] = OK;
 		} else {
 			if ( m_bBsValid ) {
-				m_nCheck[m_nNow] = 2;
+				m_nCheck[m_nNow] = MISS;
 			} else {
 				m_nMiss++;
 			}
@@ -676,20 +676,20 @@ public class TypeWord : My.Type
 		//---------------------------------
 		// モード１
 		m_sbInput.Length = 0;
-		int		nBefCheck = 0;
+		int		nBefCheck = YET;
 		// Runs of misses (check 2) in a row are wrapped in a single red tag, and each tag opened
 		// is closed.
 		for ( int i = nArea * 20; i < m_nNow && i < ( nArea + 1 ) * 20; i++ ) {
-			if ( nBefCheck == 2 && m_nCheck[i] == 1 ) {
+			if ( nBefCheck == MISS && m_nCheck[i] == OK ) {
 				m_sbInput.Append( "</color>" );
 			}
-			if ( nBefCheck != m_nCheck[i] && m_nCheck[i] == 2 ) {
+			if ( nBefCheck != m_nCheck[i] && m_nCheck[i] == MISS ) {
 				m_sbInput.Append( "<color=red>" );
 			}
 			m_sbInput.Append( m_strInputTbl[i] );
 			nBefCheck = m_nCheck[i];
 		}
-		if ( nBefCheck == 2 ) {
+		if ( nBefCheck == MISS ) {
 			m_sbInput.Append( "</color>" );
 		}
 
