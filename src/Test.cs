@@ -32,8 +32,8 @@ public class TypeWord : My.Type
 
 	public TypeWord()
 	{
-		m_rtImage = new RectTransform[9];
-		for ( int i = 0; i < 9; i++ ) {
+		m_rtImage = new RectTransform[LENGTH];
+		for ( int i = 0; i < LENGTH; i++ ) {
 			m_rtImage[i] = null;
 		}
 
@@ -76,7 +76,7 @@ public class TypeWord : My.Type
 		m_bBig = bBig;
 		Vector2	v;
 		Vector2 sd;
-		for ( int i = 0; i < 9; i++ ) {
+		for ( int i = 0; i < LENGTH; i++ ) {
 			if ( m_rtImage[i] != null ) {
 				// 画像のポジションを変える
 				v = m_rtImage[i].localPosition;
@@ -143,7 +143,7 @@ public class TypeWord : My.Type
 			m_nCheck[i] = OK;
 		}
 
-		for ( int i = 0; i < 9; i++ ) {
+		for ( int i = 0; i < LENGTH; i++ ) {
 			if ( m_rtImage[i] != null ) {
 				// スケールを戻す
 				Vector2 s = m_rtImage[i].localScale;
@@ -215,7 +215,7 @@ public class TypeWord : My.Type
 				m_Image[i].enabled = true;
 				m_Image[i].sprite = GetSprite( i );
 			}
-			for ( int i = m_strText.Length; i < 9; i++ ) {
+			for ( int i = m_strText.Length; i < LENGTH; i++ ) {
 				if ( m_Image[i] != null ) {
 					m_Image[i].enabled = false;
 				}
@@ -509,7 +509,7 @@ public class TypeWord : My.Type
 
 			// モード2
 			} else {
-				for ( int i = 0; i < 9; i++ ) {
+				for ( int i = 0; i < LENGTH; i++ ) {
 					if ( m_Image[i] != null ) {
 						// スケールを戻す
 						m_rtImage[i].localScale = Vector2.one;
@@ -537,7 +537,7 @@ public class TypeWord : My.Type
 		}
 
 		// 終了
-		for ( int i = 0; i < 9; i++ ) {
+		for ( int i = 0; i < LENGTH; i++ ) {
 			if ( m_Image[i] != null ) {
 				// スケールを戻す
 				m_rtImage[i].localScale = Vector2.one;
