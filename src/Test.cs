@@ -236,7 +236,7 @@ public class TypeWord : My.Type
 	{
 		int nMiss = 0;
 		if ( m_bBsValid ) {
-			for ( int i = 0, num = m_strText.Length; i != num; i++ ) {
+			for ( int i = 0; i < m_strText.Length; i++ ) {
 				if ( m_nCheck[i] == MISS ) {
 					nMiss++;
 				}
