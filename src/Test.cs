@@ -1374,23 +1374,23 @@ public class TypeWords : My.Type
 //-------------------------------------
 	public override int BsCount()
 	{
-		int nWord = 0;
+		int nBs = 0;
 
 		for ( int i = 0; i < m_nLineNum; i++ ) {
-			nWord += m_nBSLine[i];
+			nBs += m_nBSLine[i];
 		}
 
-		return nWord;
+		return nBs;
 	}
 
 //-------------------------------------
 	public override int Miss()
 	{
-		int nWord = 0;
+		int nMiss = 0;
 		for ( int i = 0; i < m_nLineNum; i++ ) {
-			nWord += m_nMissLine[i];
+			nMiss += m_nMissLine[i];
 		}
-		return nWord;
+		return nMiss;
 	}
 
 //.................................................
