@@ -39,7 +39,7 @@ public class CatType {
 
     private Text         m_TouchText;    //  タッチ数テキスト
     /// <summary>
-    /// Starts at -600 so the 600-second cooldown in CheckAchive is already met on the first check.
+    /// Starts at -600 so the 600-second cooldown in CheckAchieve is already met on the first check.
     /// </summary>
     private float        m_fAchieveTime = -600f;     //  実績解除時間
 
@@ -273,7 +273,7 @@ public class CatType {
 				m_TouchText.text	= user.m_nCatTouch.ToString();
 
                 //  実績解除
-                CheckAchive(user);
+                CheckAchieve(user);
 
                 // Tweens are killed before the image is reset so they cannot write over it
                 // afterwards.
@@ -607,13 +607,13 @@ public class CatType {
     //------------------------
     //  実績のチェック
     //------------------------
-    void    CheckAchive(User user)
+    void    CheckAchieve(User user)
     {
-        int[] AchiveID  = {5, 6, 7};
+        int[] AchieveID  = {5, 6, 7};
         for (int i = 0; i < MAX_NUM; i++) {
             // The equality check fires only on the hit where the best count reaches a threshold.
             // After an unlock, the 600-second cooldown also blocks the remaining IDs in this loop.
-            if (user.m_nBestCatTouch == m_Touch.GetAchieveNum(AchiveID[i]) && Time.time - m_fAchieveTime > 600) {
+            if (user.m_nBestCatTouch == m_Touch.GetAchieveNum(AchieveID[i]) && Time.time - m_fAchieveTime > 600) {
                 int index   = m_Touch.CheckAchieve();
                 if (index != -1) {
                     m_Touch.Notice(index);
