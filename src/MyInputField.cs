@@ -23,12 +23,12 @@ public class MyInputField : InputField
         while (Event.PopEvent(e)) m_List.Add(new Event(e));
 
         // Position of the first mouse-down in this frame's queue, or -1 if none.
-        int KeyUpIndex = m_List.FindIndex(item => item.type == EventType.MouseDown);
+        int mouseDownIndex = m_List.FindIndex(item => item.type == EventType.MouseDown);
 
         // Dedup applies only when the mouse-down is first or last and the other events split into
         // two equal halves. Example: 7 events with a mouse-down first give two halves of 3, at
         // indexes 1-3 and 4-6.
-        if (KeyUpIndex == 0 || KeyUpIndex == m_List.Count - 1)
+        if (mouseDownIndex == 0 || mouseDownIndex == m_List.Count - 1)
         {
             if ((m_List.Count - 1) % 2 == 0)
             {
@@ -36,7 +36,7 @@ public class MyInputField : InputField
                 if (length > 0)
                 {
                     int firstCharIndex = 0;
-                    if (KeyUpIndex == 0)
+                    if (mouseDownIndex == 0)
                     {
                         firstCharIndex = 1;
                     }
