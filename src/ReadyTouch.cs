@@ -26,8 +26,7 @@ public class ReadyTouch : MonoBehaviour
 
 		// 開始画像
 		int rand = UnityEngine.Random.Range(0,5);
-		Sprite spr = (Sprite)Resources.Load<Sprite>("Loading/" + rand);
-		m_Bkgnd.sprite = spr;
+		m_Bkgnd.sprite = Resources.Load<Sprite>("Loading/" + rand);
 		if (rand == 1 || rand == 2)
 		{
 			m_Text.color = Color.white;
