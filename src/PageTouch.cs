@@ -212,7 +212,7 @@ public class PageTouch : PageAbstract
 			{
 				yield break;
 			}
-			float version2 = (float)version / 100.0f;
+			float version2 = version / 100.0f;
 			if (version2 > m_Touch.Version)
 			{
 				string str2 = version.ToString();
