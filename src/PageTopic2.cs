@@ -236,7 +236,7 @@ public class PageTopic2 : PageAbstract
 
         // The new-record banner pulses twice in 0.6 seconds, then DoNewComplete starts the slower
         // endless pulse.
-        if( IsNewRecor(type) == true ){ //new recor
+        if( IsNewRecord(type) == true ){ //new record
           m_Image[4].gameObject.SetActive(true);
           m_Image[4].DOFade(1, 0.3f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo).OnComplete(DoNewComplete);
           m_rtImage[4].DOScale(new Vector2(1.02f, 1.02f), 0.3f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear);
@@ -365,7 +365,7 @@ public class PageTopic2 : PageAbstract
       m_ResultText[1].text = "訂正回数 " + type.BsCount();
       m_ResultText[2].text = "正確さ " + type.GetPer() + "％";
 
-      if( IsNewRecor(type) == true ){ //new recor
+      if( IsNewRecord(type) == true ){ //new record
         m_Image[5].gameObject.SetActive(true);
         m_Image[5].DOFade(1, 0.3f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo).OnComplete(DoNewComplete2);
         m_rtImage[5].DOScale(new Vector2(1.02f, 1.02f), 0.3f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear);
@@ -700,7 +700,7 @@ public class PageTopic2 : PageAbstract
   /// A new record needs an earlier saved speed; a first clear with a stored speed of 0 does not
   /// show the banner. Low-level runs have no record data, so they never count.
   /// </summary>
-  private bool IsNewRecor (My.Type type)
+  private bool IsNewRecord (My.Type type)
   {
     if( m_Touch.Clear == false ){
       return false;
