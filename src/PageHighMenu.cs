@@ -198,7 +198,7 @@ public class PageHighMenu : PageAbstract
 		};
 		char ch = Input.inputString[0];
 		ch = char.ToUpper(ch);
-		string sKey = sKey = ch.ToString();
+		string sKey = ch.ToString();
 
 		for (int i = 0; i < text.Length; ++i)
 		{

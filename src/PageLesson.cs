@@ -144,7 +144,7 @@ public class PageLesson : PageAbstract
 		};
 		char ch = Input.inputString[0];
 		ch = char.ToUpper(ch);
-		string sKey = sKey = ch.ToString();
+		string sKey = ch.ToString();
 
 		for (int i = 0; i < text.Length; ++i)
 		{
