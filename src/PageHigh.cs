@@ -13,11 +13,11 @@ public class ValueList {
         List = list;
     }
 }
+/// <summary>
+/// One long-passage page serves "High" (English words) and any other name (Japanese romaji),
+/// picking the typing engine, text and record table by name.
+/// </summary>
 public class PageHigh : PageAbstract {
-    /// <summary>
-    /// Type comment: one long-passage page serves "High" (English words) and any other name
-    /// (Japanese romaji), picking the typing engine, text and record table by name.
-    /// </summary>
     private const int MAX_LINE = 5;
 
     //! 練習文書
