@@ -151,15 +151,15 @@ public class PageHigh : PageAbstract {
     //! チェック変化
     public void CheckChanged (bool flag) {
         //! ルビの切替
-        TypeRomes tw = (TypeRomes)bs;
-        tw.Ruby(flag);
+        TypeRomes tr = (TypeRomes)bs;
+        tr.Ruby(flag);
     }
 
     //! チェック変化2
     public void CheckChanged2 (bool flag) {
         //! ひらがなのみに変更
-        TypeRomes tw = (TypeRomes)bs;
-        tw.ErasePart(flag?false:true);
+        TypeRomes tr = (TypeRomes)bs;
+        tr.ErasePart(flag?false:true);
     }
 
     //! チェック変化2
