@@ -125,7 +125,7 @@ public class PageLow : PageAbstract
 		// 25 to avoid overlapping it.
 		if(m_Touch.Lesson+1 >= 10) {
 			RectTransform rt = m_Step.GetComponent<RectTransform>();
-			Vector2 vec = (Vector2)rt.localPosition;
+			Vector2 vec = rt.localPosition;
 			vec.x += 25.0f;
 			rt.localPosition = vec;
 		}
