@@ -366,17 +366,17 @@ public class PageLow : PageAbstract
 			// The simple word frame is resized for one-character (0) or five-character item mode.
 			if(flag && !user.m_bNormalHome) {
 			RectTransform rt = m_Frame[3].GetComponent<RectTransform>();
-				Vector2 vec, vecUp;
+				Vector2 vec, vecSize;
 				if(nItems0 == 0) {
 					vec = new Vector2(-285.0f, 200.0f);
-					vecUp = new Vector2(380.0f, 165.0f);
+					vecSize = new Vector2(380.0f, 165.0f);
 				}
 				else {
 					vec = new Vector2(-275.0f, 195.0f);
-					vecUp = new Vector2(440.0f, 180.0f);
+					vecSize = new Vector2(440.0f, 180.0f);
 				}
 				rt.localPosition = vec;
-				rt.sizeDelta = vecUp;
+				rt.sizeDelta = vecSize;
 			}
 		}
 		else {
