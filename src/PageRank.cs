@@ -25,7 +25,7 @@ public class PageRank : PageAbstract
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {

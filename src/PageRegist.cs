@@ -12,7 +12,7 @@ public class PageRegist : PageAbstract
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {

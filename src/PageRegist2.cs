@@ -19,7 +19,7 @@ public class PageRegist2 : PageAbstract
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {

@@ -20,7 +20,7 @@ public class PageRome : PageAbstract {
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {

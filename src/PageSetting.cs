@@ -21,7 +21,7 @@ public class PageSetting : PageAbstract
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {

@@ -20,7 +20,7 @@ public class PageSpeed2 : PageAbstract
 
 
     /**
-     * @brief Starte()
+     * @brief Start()
      */
     protected override void Start()
     {
