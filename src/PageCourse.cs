@@ -205,7 +205,7 @@ public class PageCourse : PageAbstract {
 
     //! お題選択・ゲーム編
     private void HelpCourse2() {
-        // Type comment: HelpCourse2 sets up the ranked menu. It locks the challenge button until
+        // HelpCourse2 sets up the ranked menu. It locks the challenge button until
         // reward 5 is earned, and otherwise shows the current rank.
         User user = m_Touch.GetUser();
         

@@ -9,7 +9,7 @@ public class PageCustom : PageAbstract {
     //! トグル
     public Toggle[] m_Toggle = new Toggle[2];
     /// <summary>
-    /// Type comment: one settings page is shared by several practice pages. The previous page's
+    /// One settings page is shared by several practice pages. The previous page's
     /// name decides which options show and which m_nConfig entries they read and write.
     /// </summary>
     public Toggle[] m_Toggle2 = new Toggle[2];
