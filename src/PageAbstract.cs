@@ -83,7 +83,7 @@ using UnityEngine.SceneManagement;
 			if( camera == null )
 			{
 				GameObject obj = Resources.Load<GameObject>("Prefabs/Main Camera");
-				camera = Instantiate( obj, new Vector3( 0.0f, 0.0f, -10.0f ), Quaternion.identity ) as GameObject;
+				camera = Instantiate( obj, new Vector3( 0.0f, 0.0f, -10.0f ), Quaternion.identity );
 				camera.name = "Main Camera";
 			}
 
@@ -94,7 +94,7 @@ using UnityEngine.SceneManagement;
 			if( es == null )
 			{
 				GameObject obj = Resources.Load<GameObject>("Prefabs/EventSystem");
-				es = Instantiate( obj, new Vector3( 0.0f, 0.0f, 0.0f ), Quaternion.identity ) as GameObject;
+				es = Instantiate( obj, new Vector3( 0.0f, 0.0f, 0.0f ), Quaternion.identity );
 				es.name = "EventSystem";
 			}
 
@@ -102,7 +102,7 @@ using UnityEngine.SceneManagement;
 			if( tch == null )
 			{
 				GameObject obj = Resources.Load<GameObject>("Prefabs/Touch");
-				tch = Instantiate( obj, new Vector3( 0.0f, 0.0f, 0.0f ), Quaternion.identity ) as GameObject;
+				tch = Instantiate( obj, new Vector3( 0.0f, 0.0f, 0.0f ), Quaternion.identity );
 				tch.name = "Touch";
 			}
 
