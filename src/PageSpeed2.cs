@@ -139,7 +139,7 @@ public class PageSpeed2 : PageAbstract
             m_fPrevPass = fTime;
             int nPassCount = bs.GetPassCount();
 
-            nSpeed = ( int )( 60f * ( ( float )nPassCount / fTime ) );
+            nSpeed = ( int )( 60f * ( nPassCount / fTime ) );
         }
         else
         {
