@@ -58,7 +58,6 @@ using UnityEngine.SceneManagement;
 
 		public override void OnHideComplete()
 		{
-			User	user = m_Touch.GetUser();
 			// Saving here also keeps changes made during play when the page closes.
 			m_Touch.SaveUser();
 			
