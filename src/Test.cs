@@ -251,9 +251,9 @@ public class TypeWord : My.Type
 	public bool IsBS()
 	{
 		// Holding Backspace deletes once on the first frame, then waits 0.5 s, then repeats every
-		// 0.04 s. s_fBsPushTime is 0 after a release, so the first press passes the 0.5 s check.
+		// 0.04 s. m_fBsPushTime is 0 after a release, so the first press passes the 0.5 s check.
 		if ( Input.GetKeyUp( KeyCode.Backspace ) ) {
-			s_fBsPushTime = 0;
+			m_fBsPushTime = 0;
 		}
 
 		// BS
@@ -264,21 +264,21 @@ public class TypeWord : My.Type
 			}
 
 			// 押し始めから0.5秒未満なら無視
-			if ( Time.time - s_fBsPushTime < 0.5f ) {
+			if ( Time.time - m_fBsPushTime < 0.5f ) {
 				return false;
 			}
 
 			// 前回のBSから0.04秒以下なら無視
-			if ( Time.time - s_fBsTime < 0.04f ) {
+			if ( Time.time - m_fBsTime < 0.04f ) {
 				return false;
 			}
 
 			// The hold start is only set on the press frame, after the checks have passed. It
 			// stays set until the key is released.
 			if ( Input.GetKeyDown( KeyCode.Backspace ) ) {
-				s_fBsPushTime = Time.time;
+				m_fBsPushTime = Time.time;
 			}
-			s_fBsTime = Time.time;
+			m_fBsTime = Time.time;
 
 			return true;
 		}
@@ -289,8 +289,8 @@ public class TypeWord : My.Type
 //.................................................
 	public void SetBSTime( TypeWord word )
 	{
-		s_fBsPushTime	= word.s_fBsPushTime;
-		s_fBsTime		= word.s_fBsTime;
+		m_fBsPushTime	= word.m_fBsPushTime;
+		m_fBsTime		= word.m_fBsTime;
 	}
 
 //.................................................
@@ -311,7 +311,7 @@ public class TypeWord : My.Type
 		}
 
 		if ( Input.GetKeyUp( KeyCode.Backspace ) ) {
-			s_fBsPushTime = 0;
+			m_fBsPushTime = 0;
 		}
 
 		// BS
@@ -322,19 +322,19 @@ public class TypeWord : My.Type
 			}
 
 			// 押し始めから0.5秒未満なら無視
-			if ( Time.time - s_fBsPushTime < 0.5f ) {
+			if ( Time.time - m_fBsPushTime < 0.5f ) {
 				return true;
 			}
 
 			// 前回のBSから0.04秒以下なら無視
-			if ( Time.time - s_fBsTime < 0.04f ) {
+			if ( Time.time - m_fBsTime < 0.04f ) {
 				return true;
 			}
 
 			if ( Input.GetKeyDown( KeyCode.Backspace ) ) {
-				s_fBsPushTime = Time.time;
+				m_fBsPushTime = Time.time;
 			}
-			s_fBsTime = Time.time;
+			m_fBsTime = Time.time;
 
 			m_nBsCount++;
 			m_nNow--;

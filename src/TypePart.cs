@@ -207,21 +207,21 @@ public class TypePart : My.Type
 	{
 		if (Input.GetKeyUp(KeyCode.Backspace))
 		{
-			s_fBsPushTime = 0f;
+			m_fBsPushTime = 0f;
 		}
 		if (Input.GetKey(KeyCode.Backspace))
 		{
 			if (m_bBsValid == false) return false;
 			// A held backspace fires once, waits 0.5 s, then repeats at most every 0.04 s.
-			if (Time.time - s_fBsPushTime < 0.5f || Time.time - s_fBsTime < 0.04f)
+			if (Time.time - m_fBsPushTime < 0.5f || Time.time - m_fBsTime < 0.04f)
 			{
 				return false;
 			}
 			if (Input.GetKeyDown(KeyCode.Backspace))
 			{
-				s_fBsPushTime = Time.time;
+				m_fBsPushTime = Time.time;
 			}
-			s_fBsTime = Time.time;
+			m_fBsTime = Time.time;
 			return true;
 		}
 		return false;
@@ -229,8 +229,8 @@ public class TypePart : My.Type
 	public void SetBSTime( TypePart part )
 	{
 		// Copies the repeat timers so a held backspace keeps its timing across parts.
-		s_fBsPushTime = part.s_fBsPushTime;
-		s_fBsTime = part.s_fBsTime;
+		m_fBsPushTime = part.m_fBsPushTime;
+		m_fBsTime = part.m_fBsTime;
 	}
 	public int Reaction()
 	{
@@ -243,21 +243,21 @@ public class TypePart : My.Type
 		// BSキー
 		if (Input.GetKeyUp(KeyCode.Backspace))
 		{
-			s_fBsPushTime = 0f;
+			m_fBsPushTime = 0f;
 		}
 		// A touch key takes priority over backspace.
 		if (Input.GetKey(KeyCode.Backspace) && !keydown)
 		{
 			if (m_bBsValid == false) return IDLE;
-			if (Time.time - s_fBsPushTime < 0.5f || Time.time - s_fBsTime < 0.04f)
+			if (Time.time - m_fBsPushTime < 0.5f || Time.time - m_fBsTime < 0.04f)
 			{
 				return IDLE;
 			}
 			if (Input.GetKeyDown(KeyCode.Backspace))
 			{
-				s_fBsPushTime = Time.time;
+				m_fBsPushTime = Time.time;
 			}
-			s_fBsTime = Time.time;
+			m_fBsTime = Time.time;
 
 			m_nBsCount++;
 			if (m_nNow == 0)

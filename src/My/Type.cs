@@ -108,8 +108,8 @@ namespace My
 		// 文字
 		protected Sprite[] m_sptAlpha;
 		// バックスペース入力時間
-		protected float s_fBsPushTime;
-		protected float s_fBsTime;
+		protected float m_fBsPushTime;
+		protected float m_fBsTime;
 
 		protected List<char> m_PoolList = new List<char>();
 
