@@ -187,7 +187,6 @@ public class PageTopic2 : PageAbstract
         m_rtResultText[i] = m_ResultText[i].GetComponent<RectTransform>();
       }
 
-      RectTransform rtOwner = m_Result.GetComponent<RectTransform>();
       if( m_Touch.GetMenu(0) == 1 ){ //Low
         m_Button[0].image.sprite = m_Touch.GetButton2(2);
         m_CloseButton.image.sprite = m_Touch.GetButton2(2);
